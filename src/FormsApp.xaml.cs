@@ -1,5 +1,4 @@
 using FFImageLoading;
-using FFImageLoading.Config;
 using GenshinCompanion.Core.DependencyServices;
 using GenshinCompanion.Core.Helpers;
 using GenshinCompanion.Core.Model.Messages;
@@ -290,6 +289,7 @@ namespace GenshinCompanion.Core {
                 else if (purchasedUnlocks.Contains(purchasedUnlock)) purchasedUnlocks.Remove(purchasedUnlock);
                 appSettings.IsAboUnlock = false;
             }
+            appSettings.PurchasedUnlocks = purchasedUnlocks;
         }
     }
 }

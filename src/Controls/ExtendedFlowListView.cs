@@ -1,0 +1,17 @@
+using DLToolkit.Forms.Controls;
+using Xamarin.Forms;
+
+namespace GenshinCompanion.Core.Controls
+{
+    /// <summary>The app's flow list.</summary>
+    public class ExtendedFlowListView : FlowListView
+    {
+        public ExtendedFlowListView()
+        {
+        }
+
+        public ExtendedFlowListView(ListViewCachingStrategy cachingStrategy) : base(cachingStrategy)
+        {
+        }
+    }
+}

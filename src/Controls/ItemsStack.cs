@@ -1,0 +1,52 @@
+using System.Collections;
+using System.Collections.Specialized;
+using Xamarin.Forms;
+
+namespace GenshinCompanion.Core.Controls
+{
+    /// <summary>A stack of one view per item of <see cref="ItemsSource"/>, each made from <see cref="ItemTemplate"/>.</summary>
+    public class ItemsStack : StackLayout
+    {
+        public static readonly BindableProperty ItemsSourceProperty =
+            BindableProperty.Create(nameof(ItemsSource), typeof(IEnumerable), typeof(ItemsStack), null,
+                propertyChanged: (bindable, oldValue, newValue) => ((ItemsStack)bindable).OnItemsSourceChanged((IEnumerable)oldValue, (IEnumerable)newValue));
+
+        public static readonly BindableProperty ItemTemplateProperty =
+            BindableProperty.Create(nameof(ItemTemplate), typeof(DataTemplate), typeof(ItemsStack), null,
+                propertyChanged: (bindable, oldValue, newValue) => ((ItemsStack)bindable).Rebuild());
+
+        public IEnumerable ItemsSource
+        {
+            get => (IEnumerable)GetValue(ItemsSourceProperty);
+            set => SetValue(ItemsSourceProperty, value);
+        }
+
+        public DataTemplate ItemTemplate
+        {
+            get => (DataTemplate)GetValue(ItemTemplateProperty);
+            set => SetValue(ItemTemplateProperty, value);
+        }
+
+        private void OnItemsSourceChanged(IEnumerable oldItems, IEnumerable newItems)
+        {
+            if (oldItems is INotifyCollectionChanged oldObservable) oldObservable.CollectionChanged -= OnCollectionChanged;
+            if (newItems is INotifyCollectionChanged newObservable) newObservable.CollectionChanged += OnCollectionChanged;
+            Rebuild();
+        }
+
+        private void OnCollectionChanged(object sender, NotifyCollectionChangedEventArgs e) => Rebuild();
+
+        private void Rebuild()
+        {
+            Children.Clear();
+            if (ItemsSource == null || ItemTemplate == null) return;
+            foreach (var item in ItemsSource)
+            {
+                var template = ItemTemplate is DataTemplateSelector selector ? selector.SelectTemplate(item, this) : ItemTemplate;
+                var view = (View)template.CreateContent();
+                view.BindingContext = item;
+                Children.Add(view);
+            }
+        }
+    }
+}

@@ -1,0 +1,30 @@
+using System.Collections.Generic;
+using GenshinCompanion.Core.Helpers;
+using GenshinCompanion.Resources;
+
+namespace GenshinCompanion.Core.Model.Settings
+{
+    /// <summary>The app's stored settings.</summary>
+    public interface IAppSettings
+    {
+        /// <summary>The default of each setting, keyed by the setting's name.</summary>
+        IReadOnlyDictionary<string, object> DefaultUserValues { get; }
+
+        int AppStartCounter { get; set; }
+        bool VerifiedUniqueID { get; set; }
+        HashSet<string> PurchasedUnlocks { get; set; }
+        bool RemoveAds { get; set; }
+        bool IsAboUnlock { get; set; }
+        /// <summary>Each purchase's verify data (JSON), keyed by product id.</summary>
+        SafeDictionary<string, string> UnlockVerifyData { get; set; }
+        /// <summary>True once the validation interval has passed since the last validation round, which this starts.</summary>
+        bool RequiresNewPurchaseValidation { get; }
+        Theme SelectedAppTheme { get; set; }
+        string ActiveMode { get; set; }
+        bool AndroidNavigationTutorialShown { get; set; }
+        MapInteraction MapInteraction { get; set; }
+        MapInteraction AddUserMarkerAction { get; set; }
+        /// <summary>The address of the app's web server.</summary>
+        string ServerAddress { get; set; }
+    }
+}

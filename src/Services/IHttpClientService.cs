@@ -1,0 +1,20 @@
+using System.Threading.Tasks;
+
+namespace GenshinCompanion.Core.Services
+{
+    /// <summary>
+    /// The calls to the app's web server. Network failures surface as HttpRequestException and
+    /// timeouts as TaskCanceledException.
+    /// </summary>
+    public interface IHttpClientService
+    {
+        /// <summary>Registers the install's id; true when the server accepted it.</summary>
+        Task<bool> VerifyUniqueID(string identifier);
+
+        /// <summary>How often the install's share link was visited.</summary>
+        Task<int> GetAffiliateCount(string identifier);
+
+        /// <summary>Asks the server whether a purchase is genuine.</summary>
+        Task<bool> VerifyPurchase(string bundleId, string signedData, string signature, string productId, string transactionId);
+    }
+}

@@ -1,0 +1,45 @@
+using System;
+using System.Collections.Generic;
+using System.Threading.Tasks;
+using GenshinCompanion.Core.Extensions;
+using MvvmCross.Commands;
+using MvvmCross.Navigation;
+using MvvmCross.ViewModels;
+
+namespace GenshinCompanion.Core.ViewModels
+{
+    /// <summary>The menu: the pages shown as details, by their page titles.</summary>
+    public class MasterMenuViewModel : MvxViewModel
+    {
+        public class MenuEntry
+        {
+            public MenuEntry(string titleKey, Type viewModelType)
+            {
+                Title = new TranslateExtension { Text = titleKey }.ProvideValue(null);
+                ViewModelType = viewModelType;
+            }
+
+            public string Title { get; }
+            public Type ViewModelType { get; }
+        }
+
+        /// <summary>The menu's entries in menu order; the first is the page shown at start.</summary>
+        internal static readonly MenuEntry[] Entries =
+        {
+        };
+
+        private readonly IMvxNavigationService _navigationService;
+
+        public MasterMenuViewModel(IMvxNavigationService navigationService)
+        {
+            _navigationService = navigationService;
+            ShowPageCommand = new MvxAsyncCommand<MenuEntry>(ShowPage);
+        }
+
+        public IReadOnlyList<MenuEntry> MenuEntries => Entries;
+
+        public IMvxAsyncCommand ShowPageCommand { get; }
+
+        private Task ShowPage(MenuEntry entry) => _navigationService.Navigate(entry.ViewModelType);
+    }
+}

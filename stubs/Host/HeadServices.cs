@@ -1,0 +1,56 @@
+// Stand-in for the phone head's services: safe-area margins, the install's id and used
+// libraries, and the app's database file.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using GenshinCompanion.Core.DependencyServices;
+using GenshinCompanion.Core.Model.Data;
+using GenshinCompanion.Core.Services;
+using Newtonsoft.Json;
+using SQLite;
+using Xamarin.Essentials;
+using Xamarin.Forms;
+
+namespace Host
+{
+    public sealed class DeviceInfoService : IDeviceInfoService
+    {
+        private Thickness _margins;
+
+        public event EventHandler DeviceMarginsChanged;
+
+        public Thickness GetDeviceMargins() => _margins;
+
+        /// <summary>What the phone reports when its safe area changes, e.g. on rotation.</summary>
+        public void SetDeviceMargins(Thickness margins)
+        {
+            _margins = margins;
+            DeviceMarginsChanged?.Invoke(this, EventArgs.Empty);
+        }
+    }
+
+    public sealed class CoreService : ICoreService
+    {
+        /// <summary>Made once per install and kept in the data folder.</summary>
+        public string GetIdentifier()
+        {
+            var path = Path.Combine(FileSystem.AppDataDirectory, "install-id");
+            if (!File.Exists(path)) File.WriteAllText(path, Guid.NewGuid().ToString("N"));
+            return File.ReadAllText(path).Trim();
+        }
+
+        public IEnumerable<UsedLibrary> GetUsedLibraries()
+            => JsonConvert.DeserializeObject<List<UsedLibrary>>(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "libraries.json")));
+    }
+
+    public sealed class SQLiteService : ISQLiteService, IDisposable
+    {
+        private SQLiteConnection _connection;
+
+        /// <summary>The connection to the database file in the data folder, opened on first use.</summary>
+        public SQLiteConnection GetConnection()
+            => _connection ?? (_connection = new SQLiteConnection(Path.Combine(FileSystem.AppDataDirectory, "app.db3")));
+
+        public void Dispose() => _connection?.Close();
+    }
+}

@@ -1,0 +1,88 @@
+// Stands in for Plugin.InAppBilling's public types: item and purchase kinds, products, purchases, errors.
+using System;
+using System.Threading.Tasks;
+
+namespace Plugin.InAppBilling
+{
+    public enum ItemType { InAppPurchase, InAppPurchaseConsumable, Subscription }
+
+    public enum PurchaseState { Unknown, Purchased, Canceled, Pending, Failed, Restored, Deferred }
+
+    public enum ConsumptionState { NoYetConsumed, Consumed }
+
+    public enum PurchaseError
+    {
+        BillingUnavailable,
+        DeveloperError,
+        ItemUnavailable,
+        GeneralError,
+        UserCancelled,
+        AppStoreUnavailable,
+        PaymentNotAllowed,
+        PaymentInvalid,
+        InvalidProduct,
+        ProductRequestFailed,
+        RestoreFailed,
+        ServiceUnavailable,
+        AlreadyOwned,
+        NotOwned
+    }
+
+    public class InAppBillingProduct
+    {
+        public string ProductId { get; set; }
+
+        public string Name { get; set; }
+
+        public string Description { get; set; }
+
+        public string LocalizedPrice { get; set; }
+
+        public long MicrosPrice { get; set; }
+
+        public string CurrencyCode { get; set; }
+    }
+
+    public class InAppBillingPurchase
+    {
+        public string Id { get; set; }
+
+        public string ProductId { get; set; }
+
+        public string PurchaseToken { get; set; }
+
+        public PurchaseState State { get; set; }
+
+        public DateTime TransactionDateUtc { get; set; }
+
+        public bool IsAcknowledged { get; set; }
+
+        public bool AutoRenewing { get; set; }
+
+        public ConsumptionState ConsumptionState { get; set; }
+
+        public string OriginalJson { get; set; }
+
+        public string Signature { get; set; }
+
+        internal InAppBillingPurchase Copy() => (InAppBillingPurchase)MemberwiseClone();
+
+        public override string ToString() => $"ProductId:{ProductId} | State:{State} | Id:{Id}";
+    }
+
+    public class InAppBillingPurchaseException : Exception
+    {
+        public InAppBillingPurchaseException(PurchaseError error, string message)
+            : base(message)
+        {
+            PurchaseError = error;
+        }
+
+        public PurchaseError PurchaseError { get; }
+    }
+
+    public interface IInAppBillingVerifyPurchase
+    {
+        Task<bool> VerifyPurchase(string signedData, string signature, string productId = null, string transactionId = null);
+    }
+}
