@@ -72,6 +72,7 @@ namespace MvvmCross.Forms.Presenters
         public virtual async Task Show(IMvxViewModel viewModel)
         {
             var page = CreatePage(viewModel);
+            // A page without an attribute is pushed onto the navigation page shown, as a content page.
             var attribute = page.GetType().GetCustomAttribute<MvxPagePresentationAttribute>(true)
                 ?? new MvxContentPagePresentationAttribute { WrapInNavigationPage = true };
             var shown = attribute.WrapInNavigationPage ? new NavigationPage(page) { Title = page.Title, IconImageSource = page.IconImageSource } : page;
@@ -95,9 +96,8 @@ namespace MvvmCross.Forms.Presenters
                     await App.MainPage.Navigation.PushModalAsync(shown, attribute.Animated);
                     break;
                 default:
-                    var rootDetail = FindRoot<FlyoutPage>();
-                    if (rootDetail != null) { rootDetail.Detail = shown; rootDetail.IsPresented = false; }
-                    else if (CurrentNavigationPage() is NavigationPage navigationPage && attribute is MvxContentPagePresentationAttribute) await navigationPage.PushAsync(page, attribute.Animated);
+                    if (CurrentNavigationPage() is NavigationPage navigationPage) await navigationPage.PushAsync(page, attribute.Animated);
+                    else if (FindRoot<FlyoutPage>() is FlyoutPage rootDetail) { rootDetail.Detail = shown; rootDetail.IsPresented = false; }
                     else App.MainPage = shown;
                     break;
             }
