@@ -144,20 +144,18 @@ namespace Host
             var visible = VisiblePages();
             var gone = _shown.Where(p => !visible.Contains(p)).Reverse().ToList();
             var added = visible.Where(p => !_shown.Contains(p)).ToList();
-            if (gone.Count == 0 && added.Count == 0) return false;
+            // A master-detail page can be laid out only once it has both its parts.
+            var enable = visible.Where(p => !(bool)IsPlatformEnabled.GetValue(p) && (!(p is FlyoutPage f) || f.Flyout != null && f.Detail != null)).ToList();
+            if (gone.Count == 0 && added.Count == 0 && enable.Count == 0) return false;
             _shown.Clear();
             _shown.AddRange(visible);
             foreach (var page in gone) page.SendDisappearing();
-            foreach (var page in added)
+            foreach (var page in enable)
             {
-                // A master-detail page can be laid out only once it has both its parts.
-                if (!(page is FlyoutPage flyout) || flyout.Flyout != null && flyout.Detail != null)
-                {
-                    IsPlatformEnabled.SetValue(page, true);
-                    page.Layout(new Rectangle(0, 0, ScreenWidth, ScreenHeight));
-                }
-                page.SendAppearing();
+                IsPlatformEnabled.SetValue(page, true);
+                page.Layout(new Rectangle(0, 0, ScreenWidth, ScreenHeight));
             }
+            foreach (var page in added) page.SendAppearing();
             return true;
         }
 
