@@ -1,4 +1,5 @@
 using GenshinCompanion.Core.Model.Settings;
+using GenshinCompanion.Core.Repositories;
 using GenshinCompanion.Core.Services;
 using GenshinCompanion.Core.ViewModels;
 using MvvmCross;
@@ -17,6 +18,15 @@ namespace GenshinCompanion.Core
             ioc.LazyConstructAndRegisterSingleton<IHttpClientService, HttpClientService>();
             ioc.LazyConstructAndRegisterSingleton<IInAppPurchaseService, InAppPurchaseService>();
             ioc.LazyConstructAndRegisterSingleton<IInAppBillingVerifyPurchaseEx, InAppBillingVerifyPurchase>();
+            ioc.LazyConstructAndRegisterSingleton<IMapEntryTypeDatabaseRepository, MapEntryTypeDatabaseRepository>();
+            ioc.LazyConstructAndRegisterSingleton<IModeDatabaseRepository, ModeDatabaseRepository>();
+            ioc.LazyConstructAndRegisterSingleton<IMapEntryDatabaseRepository, MapEntryDatabaseRepository>();
+            ioc.LazyConstructAndRegisterSingleton<ISpeedrunCategoryDatabaseRepository, SpeedrunCategoryDatabaseRepository>();
+            ioc.LazyConstructAndRegisterSingleton<ISpeedrunStepDatabaseRepository, SpeedrunStepDatabaseRepository>();
+            ioc.LazyConstructAndRegisterSingleton<IEnemyDatabaseRepository, EnemyDatabaseRepository>();
+            ioc.LazyConstructAndRegisterSingleton<ITipsAndTricksDatabaseRepository, TipsAndTricksDatabaseRepository>();
+            ioc.LazyConstructAndRegisterSingleton<IMapDataService, MapDataService>();
+            ioc.LazyConstructAndRegisterSingleton<ISaveDataService, SaveDataService>();
 
             RegisterAppStart<MasterDetailViewModel>();
         }

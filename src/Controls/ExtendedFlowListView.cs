@@ -10,7 +10,7 @@ namespace GenshinCompanion.Core.Controls
         {
         }
 
-        public ExtendedFlowListView(ListViewCachingStrategy cachingStrategy) : base(cachingStrategy)
+        public ExtendedFlowListView([Parameter("CachingStrategy")] ListViewCachingStrategy cachingStrategy) : base(cachingStrategy)
         {
         }
     }

@@ -1,8 +1,6 @@
-using Acr.UserDialogs;
 using MvvmCross.Forms.Presenters.Attributes;
 using MvvmCross.Forms.Views;
 using MvvmCross.IoC;
-using MvvmCross.Localization;
 using System;
 using Xamarin.Essentials;
 
@@ -12,12 +10,8 @@ using GenshinCompanion.Core.Model;
 using GenshinCompanion.Core.Model.Messages;
 using GenshinCompanion.Core.Model.Settings;
 using GenshinCompanion.Core.Services;
-using GenshinCompanion.Core.Services.SaveFileService;
-using GenshinCompanion.Core.Utils;
 using GenshinCompanion.Core.ViewModels;
-using GenshinCompanion.Core.ViewModels.Popups;
 using GenshinCompanion.Resources;
-using GenshinCompanion.Core.Model.Items;
 using MvvmCross.Plugin.Messenger;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

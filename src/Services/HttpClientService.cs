@@ -1,7 +1,10 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Net.Http;
 using System.Text;
 using System.Threading.Tasks;
+using GenshinCompanion.Core.Model.Data;
 using GenshinCompanion.Core.Model.Settings;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -28,6 +31,18 @@ namespace GenshinCompanion.Core.Services
 
         public async Task<bool> VerifyPurchase(string bundleId, string signedData, string signature, string productId, string transactionId)
             => (bool)(await Send(HttpMethod.Post, "api/purchases/verify", new { bundleId, signedData, signature, productId, transactionId }))["valid"];
+
+        public async Task<List<(string Id, string Name)>> GetMapDataOptions()
+            => (await Send(HttpMethod.Get, "api/mapdata")).Select(o => ((string)o["id"], (string)o["name"])).ToList();
+
+        public async Task<MapData> GetMapData(string optionId)
+            => (await Send(HttpMethod.Get, "api/mapdata/" + Uri.EscapeDataString(optionId))).ToObject<MapData>();
+
+        public async Task<string> UploadSaveData(Dictionary<string, SaveData> saveData)
+            => (string)(await Send(HttpMethod.Post, "api/sync", saveData))["id"];
+
+        public async Task<Dictionary<string, SaveData>> DownloadSaveData(string syncId)
+            => (await Send(HttpMethod.Get, "api/sync/" + Uri.EscapeDataString(syncId))).ToObject<Dictionary<string, SaveData>>();
 
         /// <summary>The address of a path on the server.</summary>
         protected Uri ServerUri(string path) => new Uri(new Uri(_appSettings.ServerAddress), path);

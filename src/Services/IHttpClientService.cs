@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.Threading.Tasks;
+using GenshinCompanion.Core.Model.Data;
 
 namespace GenshinCompanion.Core.Services
 {
@@ -16,5 +18,17 @@ namespace GenshinCompanion.Core.Services
 
         /// <summary>Asks the server whether a purchase is genuine.</summary>
         Task<bool> VerifyPurchase(string bundleId, string signedData, string signature, string productId, string transactionId);
+
+        /// <summary>The map data download options the server offers: their ids and names (string keys).</summary>
+        Task<List<(string Id, string Name)>> GetMapDataOptions();
+
+        /// <summary>The map data file of a download option.</summary>
+        Task<MapData> GetMapData(string optionId);
+
+        /// <summary>Stores the save data on the server; answers the sync id to fetch it with.</summary>
+        Task<string> UploadSaveData(Dictionary<string, SaveData> saveData);
+
+        /// <summary>The save data stored under a sync id; an unknown id throws HttpRequestException with status NotFound.</summary>
+        Task<Dictionary<string, SaveData>> DownloadSaveData(string syncId);
     }
 }

@@ -26,6 +26,8 @@ namespace GenshinCompanion.Core.ViewModels
         /// <summary>The menu's entries in menu order; the first is the page shown at start.</summary>
         internal static readonly MenuEntry[] Entries =
         {
+            new MenuEntry("StatisticPage_Title", typeof(StatisticViewModel)),
+            new MenuEntry("MapDownloadPage_Title", typeof(MapDownloadViewModel)),
         };
 
         private readonly IMvxNavigationService _navigationService;

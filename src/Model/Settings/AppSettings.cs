@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using GenshinCompanion.Core.Helpers;
+using GenshinCompanion.Core.Model.Data;
 using GenshinCompanion.Resources;
 using Newtonsoft.Json;
 using Xamarin.Essentials;
@@ -79,6 +80,12 @@ namespace GenshinCompanion.Core.Model.Settings
         {
             get => Preferences.Get(nameof(ActiveMode), (string)DefaultUserValues[nameof(ActiveMode)]);
             set => Preferences.Set(nameof(ActiveMode), value);
+        }
+
+        public Dictionary<string, SaveData> ModeSaveData
+        {
+            get => GetJson(nameof(ModeSaveData), new Dictionary<string, SaveData>());
+            set => SetJson(nameof(ModeSaveData), value);
         }
 
         public bool AndroidNavigationTutorialShown

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using GenshinCompanion.Core.Helpers;
+using GenshinCompanion.Core.Model.Data;
 using GenshinCompanion.Resources;
 
 namespace GenshinCompanion.Core.Model.Settings
@@ -21,6 +22,8 @@ namespace GenshinCompanion.Core.Model.Settings
         bool RequiresNewPurchaseValidation { get; }
         Theme SelectedAppTheme { get; set; }
         string ActiveMode { get; set; }
+        /// <summary>The save data of each mode, keyed by mode id; kept through ISaveDataService.</summary>
+        Dictionary<string, SaveData> ModeSaveData { get; set; }
         bool AndroidNavigationTutorialShown { get; set; }
         MapInteraction MapInteraction { get; set; }
         MapInteraction AddUserMarkerAction { get; set; }

@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+
+namespace GenshinCompanion.Core.Model.Data
+{
+    /// <summary>The user's progress in one mode.</summary>
+    public class SaveData
+    {
+        /// <summary>The ids of the map entries marked done.</summary>
+        public HashSet<int> DoneEntries { get; set; } = new HashSet<int>();
+    }
+}

@@ -1,0 +1,16 @@
+using SQLite;
+
+namespace GenshinCompanion.Core.Model.Data
+{
+    /// <summary>A tip; part of the map data. Name and description are string keys (DB_*).</summary>
+    public class TipsAndTricks
+    {
+        [PrimaryKey]
+        public int Id { get; set; }
+
+        [NotNull]
+        public string NameKey { get; set; }
+
+        public string DescriptionKey { get; set; }
+    }
+}
