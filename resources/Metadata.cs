@@ -52,6 +52,11 @@ namespace GenshinCompanion.Resources
             { ProductPrefix + "suballfullunlock.yearly", FullUnlock }
         };
 
+        /// <summary>Where volunteers translate the app; empty when there is no such project.</summary>
+        public const string TranslationProjectUrl = "https://translate.example.org/project";
+
+        public const string MoreFromDeveloperUrl = "https://apps.example.org/developer";
+
         public const string TranslatorsContent = "<b>Translations</b><br/>English: the app's team";
 
         /// <summary>The modes that stay locked until a "mode:{id}" unlock is held; a fresh set each call.</summary>

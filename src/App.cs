@@ -1,6 +1,8 @@
 using GenshinCompanion.Core.Model.Settings;
 using GenshinCompanion.Core.Services;
 using GenshinCompanion.Core.ViewModels;
+using Microsoft.AppCenter.Analytics;
+using Microsoft.AppCenter.Crashes;
 using MvvmCross;
 using MvvmCross.ViewModels;
 
@@ -17,6 +19,11 @@ namespace GenshinCompanion.Core
             ioc.LazyConstructAndRegisterSingleton<IHttpClientService, HttpClientService>();
             ioc.LazyConstructAndRegisterSingleton<IInAppPurchaseService, InAppPurchaseService>();
             ioc.LazyConstructAndRegisterSingleton<IInAppBillingVerifyPurchaseEx, InAppBillingVerifyPurchase>();
+
+            // The tracking service forgets its state on a restart, so the stored choices are applied at every start.
+            var privacy = ioc.Resolve<IAppSettings>().DataPrivacySettings;
+            _ = Analytics.SetEnabledAsync(privacy.AllowAnalyticsTracking);
+            _ = Crashes.SetEnabledAsync(privacy.AllowCrashesTracking);
 
             RegisterAppStart<MasterDetailViewModel>();
         }

@@ -11,5 +11,8 @@ namespace GenshinCompanion.Core.DependencyServices
 
         /// <summary>The libraries the app is built on.</summary>
         IEnumerable<UsedLibrary> GetUsedLibraries();
+
+        /// <summary>The older installs' data the head found on the device.</summary>
+        IEnumerable<SpecialMigration> GetSpecialMigrations();
     }
 }

@@ -2,6 +2,7 @@ using GenshinCompanion.Core.Services;
 using System;
 using Xamarin.Essentials;
 using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
 using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using VisualElement = Xamarin.Forms.VisualElement;

@@ -26,6 +26,7 @@ namespace GenshinCompanion.Core.ViewModels
         /// <summary>The menu's entries in menu order; the first is the page shown at start.</summary>
         internal static readonly MenuEntry[] Entries =
         {
+            new MenuEntry("InformationPage_Title", typeof(InformationViewModel))
         };
 
         private readonly IMvxNavigationService _navigationService;

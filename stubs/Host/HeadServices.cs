@@ -1,8 +1,9 @@
-// Stand-in for the phone head's services: safe-area margins, the install's id and used
-// libraries, and the app's database file.
+// Stand-in for the phone head's services: safe-area margins, the install's id, used libraries,
+// older installs' data to migrate, and the app's database file.
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using GenshinCompanion.Core.DependencyServices;
 using GenshinCompanion.Core.Model.Data;
 using GenshinCompanion.Core.Services;
@@ -41,6 +42,15 @@ namespace Host
 
         public IEnumerable<UsedLibrary> GetUsedLibraries()
             => JsonConvert.DeserializeObject<List<UsedLibrary>>(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "libraries.json")));
+
+        /// <summary>One migration per file in the data folder's "migrations" folder, in name order.</summary>
+        public IEnumerable<SpecialMigration> GetSpecialMigrations()
+        {
+            var folder = Path.Combine(FileSystem.AppDataDirectory, "migrations");
+            if (!Directory.Exists(folder)) return new List<SpecialMigration>();
+            return Directory.GetFiles(folder, "*.json").OrderBy(f => f, StringComparer.Ordinal)
+                .Select(f => JsonConvert.DeserializeObject<SpecialMigration>(File.ReadAllText(f))).ToList();
+        }
     }
 
     public sealed class SQLiteService : ISQLiteService, IDisposable

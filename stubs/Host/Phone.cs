@@ -29,6 +29,8 @@ namespace Host
         private static readonly PropertyInfo IsPlatformEnabled = typeof(VisualElement).GetProperty("IsPlatformEnabled", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
         private static MainQueue _main;
         private static HttpActivity _http;
+        // MessagingCenter holds its subscribers weakly: a collected subscriber would stop the alerts.
+        private static readonly object AlertSubscriber = new object();
 
         private readonly List<Page> _shown = new List<Page>();
         private SQLiteService _sqlite;
@@ -171,10 +173,9 @@ namespace Host
             DeviceState.MainThreadDispatcher = _main.Enqueue;
             DeviceState.IsMainThread = () => _main.IsMainThread;
 
-            var subscriber = new object();
-            MessagingCenter.Subscribe<Page, AlertArguments>(subscriber, Page.AlertSignalName, (page, alert) => Current?.Alerts.Add(alert));
-            MessagingCenter.Subscribe<Page, ActionSheetArguments>(subscriber, Page.ActionSheetSignalName, (page, sheet) => Current?.Alerts.Add(sheet));
-            MessagingCenter.Subscribe<Page, PromptArguments>(subscriber, Page.PromptSignalName, (page, prompt) => Current?.Alerts.Add(prompt));
+            MessagingCenter.Subscribe<Page, AlertArguments>(AlertSubscriber, Page.AlertSignalName, (page, alert) => Current?.Alerts.Add(alert));
+            MessagingCenter.Subscribe<Page, ActionSheetArguments>(AlertSubscriber, Page.ActionSheetSignalName, (page, sheet) => Current?.Alerts.Add(sheet));
+            MessagingCenter.Subscribe<Page, PromptArguments>(AlertSubscriber, Page.PromptSignalName, (page, prompt) => Current?.Alerts.Add(prompt));
         }
 
         /// <summary>The head project's setup: the app's own setup plus the head's services.</summary>

@@ -17,6 +17,8 @@ namespace Host
                 else if (args[i] == "--server") server = args[i + 1];
             }
 
+            // What the app hands the phone (clipboard, share sheet, browser, launcher) is shown as it happens.
+            Xamarin.Essentials.StandIn.DeviceState.Handed += (kind, text) => Console.WriteLine("<< " + kind + ": " + text.Replace("\n", " | "));
             var phone = Phone.Boot(dataFolder, server);
             var screen = new TextScreen(() => Phone.Current);
             Console.Write(screen.Render());

@@ -19,6 +19,8 @@ namespace GenshinCompanion.Core.Model.Settings
             { nameof(ActiveMode), "standard" },
             { nameof(MapInteraction), Model.Settings.MapInteraction.SingleTap },
             { nameof(AddUserMarkerAction), Model.Settings.MapInteraction.LongTap },
+            { nameof(MapLevelSelector), Model.Settings.MapLevelSelector.RightBoth },
+            { nameof(ShowAddUserMarker), true },
             { nameof(ServerAddress), "http://127.0.0.1:5080/" }
         };
 
@@ -97,6 +99,24 @@ namespace GenshinCompanion.Core.Model.Settings
         {
             get => (MapInteraction)Preferences.Get(nameof(AddUserMarkerAction), (int)(MapInteraction)DefaultUserValues[nameof(AddUserMarkerAction)]);
             set => Preferences.Set(nameof(AddUserMarkerAction), (int)value);
+        }
+
+        public MapLevelSelector MapLevelSelector
+        {
+            get => (MapLevelSelector)Preferences.Get(nameof(MapLevelSelector), (int)(MapLevelSelector)DefaultUserValues[nameof(MapLevelSelector)]);
+            set => Preferences.Set(nameof(MapLevelSelector), (int)value);
+        }
+
+        public bool ShowAddUserMarker
+        {
+            get => Preferences.Get(nameof(ShowAddUserMarker), (bool)DefaultUserValues[nameof(ShowAddUserMarker)]);
+            set => Preferences.Set(nameof(ShowAddUserMarker), value);
+        }
+
+        public DataPrivacySettings DataPrivacySettings
+        {
+            get => GetJson(nameof(DataPrivacySettings), new DataPrivacySettings());
+            set => SetJson(nameof(DataPrivacySettings), value);
         }
 
         public string ServerAddress

@@ -24,6 +24,9 @@ namespace GenshinCompanion.Core.Model.Settings
         bool AndroidNavigationTutorialShown { get; set; }
         MapInteraction MapInteraction { get; set; }
         MapInteraction AddUserMarkerAction { get; set; }
+        MapLevelSelector MapLevelSelector { get; set; }
+        bool ShowAddUserMarker { get; set; }
+        DataPrivacySettings DataPrivacySettings { get; set; }
         /// <summary>The address of the app's web server.</summary>
         string ServerAddress { get; set; }
     }
