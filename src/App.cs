@@ -2,6 +2,8 @@ using GenshinCompanion.Core.Model.Settings;
 using GenshinCompanion.Core.Repositories;
 using GenshinCompanion.Core.Services;
 using GenshinCompanion.Core.ViewModels;
+using Microsoft.AppCenter.Analytics;
+using Microsoft.AppCenter.Crashes;
 using MvvmCross;
 using MvvmCross.ViewModels;
 
@@ -27,6 +29,11 @@ namespace GenshinCompanion.Core
             ioc.LazyConstructAndRegisterSingleton<ITipsAndTricksDatabaseRepository, TipsAndTricksDatabaseRepository>();
             ioc.LazyConstructAndRegisterSingleton<IMapDataService, MapDataService>();
             ioc.LazyConstructAndRegisterSingleton<ISaveDataService, SaveDataService>();
+
+            // The tracking service forgets its state on a restart, so the stored choices are applied at every start.
+            var privacy = ioc.Resolve<IAppSettings>().DataPrivacySettings;
+            _ = Analytics.SetEnabledAsync(privacy.AllowAnalyticsTracking);
+            _ = Crashes.SetEnabledAsync(privacy.AllowCrashesTracking);
 
             RegisterAppStart<MasterDetailViewModel>();
         }

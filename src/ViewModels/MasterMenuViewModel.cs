@@ -28,6 +28,7 @@ namespace GenshinCompanion.Core.ViewModels
         {
             new MenuEntry("StatisticPage_Title", typeof(StatisticViewModel)),
             new MenuEntry("MapDownloadPage_Title", typeof(MapDownloadViewModel)),
+            new MenuEntry("InformationPage_Title", typeof(InformationViewModel))
         };
 
         private readonly IMvxNavigationService _navigationService;

@@ -131,6 +131,29 @@ namespace GenshinCompanion.Tests
         }
 
         [Fact]
+        public void SettingsRefuseALockedActiveModeAndOpenBothSyncPages()
+        {
+            using (var app = Start())
+            {
+                TestApp.Resolve<IMapDataService>().Import(new[] { File(app, "overworld") });
+                Menu(app, "Information");
+                app.Do("tap 1");
+                app.Do("pick " + app.NumberOf("Standard, Master") + " Master");
+                app.Phone.Pump(() => app.Phone.Alerts.Count > 0);
+                Assert.Contains("[picker : Standard |", app.Do("answer OK"));
+                Assert.Equal("standard", Settings.ActiveMode);
+
+                Settings.PurchasedUnlocks = new System.Collections.Generic.HashSet<string> { "mode:master" };
+                app.Do("pick " + app.NumberOf("Standard, Master") + " Master");
+                Assert.Equal("master", Settings.ActiveMode);
+
+                Assert.Contains("== Mode save sync ==", app.Do("tap " + app.NumberOf("Mode save sync")));
+                app.Do("tap " + app.NumberOf("[Close]"));
+                Assert.Contains("== Cross-platform sync ==", app.Do("tap " + app.NumberOf("Cross-platform sync")));
+            }
+        }
+
+        [Fact]
         public void UploadedSaveDataRestoresIntoAFreshInstall()
         {
             var fresh = Path.Combine(Path.GetTempPath(), "app-test-" + Guid.NewGuid().ToString("N"));
