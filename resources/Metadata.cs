@@ -5,7 +5,11 @@ namespace GenshinCompanion.Resources
     /// <summary>The app's fixed data: what purchases and shared links unlock, and credits.</summary>
     public static class Metadata
     {
-        private const string ProductPrefix = "com.zalvavex.genshincompanion.";
+        /// <summary>What every product id starts with; the rest is the product's short id.</summary>
+        public const string ProductPrefix = "com.zalvavex.genshincompanion.";
+
+        /// <summary>The key this app's sponsors are listed under on the server.</summary>
+        public const string SponsorAppKey = "companion";
 
         private static readonly string[] FullUnlock = { "theme", "mode:master", "special:RemoveAds" };
 

@@ -8,6 +8,9 @@ namespace GenshinCompanion.Core.Pages
 {
     public partial class InAppPurchasingPage : MvvmCross.Forms.Views.MvxContentPage<InAppPurchasingViewModel>
     {
+        private Grid ContentGrid;
+        private CheckBox SponsorCheckbox;
+
         /// <summary>
         /// Builds the page in code; rootGrid stacks the scroll content, dimming overlay and message
         /// layer in that order.
@@ -22,6 +25,10 @@ namespace GenshinCompanion.Core.Pages
                 Margin = new Thickness(10, 15),
                 RowSpacing = 15
             };
+            // The rows' buy buttons find the page's PurchaseCommand through this name.
+            Xamarin.Forms.Internals.INameScope nameScope = new Xamarin.Forms.Internals.NameScope();
+            Xamarin.Forms.Internals.NameScope.SetNameScope(this, nameScope);
+            nameScope.RegisterName(nameof(ContentGrid), ContentGrid);
             for (var row = 0; row < 6; row++)
             {
                 ContentGrid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
@@ -56,7 +63,7 @@ namespace GenshinCompanion.Core.Pages
             unlockProductsStack.SetBinding(ItemsStack.ItemsSourceProperty, nameof(InAppPurchasingViewModel.UnlockProducts));
             unlockProductsStack.SetBinding(IsVisibleProperty, nameof(InAppPurchasingViewModel.ContainsUnlockProducts));
             unlockProductsStack.SetValue(StackLayout.OrientationProperty, StackOrientation.Vertical);
-            unlockProductsStack.SetValue(ItemsStack.ItemTemplateProperty, new DataTemplate(new UnlockProductTemplate { root = this }.LoadDataTemplate));
+            unlockProductsStack.SetValue(ItemsStack.ItemTemplateProperty, new DataTemplate(new ProductTemplate { root = this, parentValues = new object[] { this } }.LoadDataTemplate));
             Grid.SetRow(unlockProductsStack, 2);
             ContentGrid.Children.Add(unlockProductsStack);
 
@@ -150,7 +157,7 @@ namespace GenshinCompanion.Core.Pages
             tipProductsStack.SetBinding(ItemsStack.ItemsSourceProperty, nameof(InAppPurchasingViewModel.TipProducts));
             tipProductsStack.SetBinding(IsVisibleProperty, nameof(InAppPurchasingViewModel.ContainsTipProducts));
             tipProductsStack.SetValue(StackLayout.OrientationProperty, StackOrientation.Vertical);
-            tipProductsStack.SetValue(ItemsStack.ItemTemplateProperty, new DataTemplate(new TipProductTemplate { root = this }.LoadDataTemplate));
+            tipProductsStack.SetValue(ItemsStack.ItemTemplateProperty, new DataTemplate(new ProductTemplate { root = this, parentValues = new object[] { this } }.LoadDataTemplate));
             Grid.SetRow(tipProductsStack, 5);
             ContentGrid.Children.Add(tipProductsStack);
 

@@ -6,8 +6,6 @@ using MvvmCross.Forms.Presenters.Attributes;
 
 namespace GenshinCompanion.Core.Pages
 {
-    [MvxMasterDetailPagePresentation(MasterDetailPosition.Detail, WrapInNavigationPage = true, Position = MasterDetailPosition.Detail)]
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class InAppPurchasingPage : MvxContentPage<InAppPurchasingViewModel>
     {
         /// <summary>

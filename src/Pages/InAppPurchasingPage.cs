@@ -13,6 +13,12 @@ namespace GenshinCompanion.Core.Pages
   {
     private sealed partial class ProductTemplate
     {
+      /// <summary>The page the rows are built for.</summary>
+      internal InAppPurchasingPage root;
+
+      /// <summary>The elements enclosing the rows, searched for the name scope that holds "ContentGrid".</summary>
+      internal object[] parentValues;
+
       /// <summary>
       /// Builds a new row for a purchasable product each time it is called.
       /// </summary>

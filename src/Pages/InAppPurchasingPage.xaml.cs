@@ -1,8 +1,6 @@
 using DLToolkit.Forms.Controls;
 using MvvmCross;
 using FFImageLoading;
-using FFImageLoading.Cache;
-using FFImageLoading.Config;
 using FFImageLoading.Forms;
 using System;
 using Xamarin.Essentials;

@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.Net.Http;
 using System.Text;
 using System.Threading.Tasks;
+using GenshinCompanion.Core.Model.Data;
 using GenshinCompanion.Core.Model.Settings;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -28,6 +30,12 @@ namespace GenshinCompanion.Core.Services
 
         public async Task<bool> VerifyPurchase(string bundleId, string signedData, string signature, string productId, string transactionId)
             => (bool)(await Send(HttpMethod.Post, "api/purchases/verify", new { bundleId, signedData, signature, productId, transactionId }))["valid"];
+
+        public Task AddSponsor(string name, string mail, string productId, decimal value, string app)
+            => Send(HttpMethod.Post, "api/sponsors", new { name, mail, productId, value, app });
+
+        public async Task<List<Sponsor>> GetSponsors(string app)
+            => (await Send(HttpMethod.Get, app == null ? "api/sponsors?scope=all" : "api/sponsors?scope=app&app=" + Uri.EscapeDataString(app))).ToObject<List<Sponsor>>();
 
         /// <summary>The address of a path on the server.</summary>
         protected Uri ServerUri(string path) => new Uri(new Uri(_appSettings.ServerAddress), path);

@@ -1,4 +1,6 @@
+using System.Collections.Generic;
 using System.Threading.Tasks;
+using GenshinCompanion.Core.Model.Data;
 
 namespace GenshinCompanion.Core.Services
 {
@@ -16,5 +18,11 @@ namespace GenshinCompanion.Core.Services
 
         /// <summary>Asks the server whether a purchase is genuine.</summary>
         Task<bool> VerifyPurchase(string bundleId, string signedData, string signature, string productId, string transactionId);
+
+        /// <summary>Lists the sponsor of a paid tip (value: the price paid) under the app key.</summary>
+        Task AddSponsor(string name, string mail, string productId, decimal value, string app);
+
+        /// <summary>The sponsors of the app key, or of all apps when it is null; highest value first.</summary>
+        Task<List<Sponsor>> GetSponsors(string app);
     }
 }

@@ -29,6 +29,7 @@ namespace Host
         private static readonly PropertyInfo IsPlatformEnabled = typeof(VisualElement).GetProperty("IsPlatformEnabled", BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
         private static MainQueue _main;
         private static HttpActivity _http;
+        private static readonly object AlertSubscriber = new object();
 
         private readonly List<Page> _shown = new List<Page>();
         private SQLiteService _sqlite;
@@ -173,7 +174,8 @@ namespace Host
             DeviceState.MainThreadDispatcher = _main.Enqueue;
             DeviceState.IsMainThread = () => _main.IsMainThread;
 
-            var subscriber = new object();
+            // Kept in a static field: the messaging center holds its subscribers weakly.
+            var subscriber = AlertSubscriber;
             MessagingCenter.Subscribe<Page, AlertArguments>(subscriber, Page.AlertSignalName, (page, alert) => Current?.Alerts.Add(alert));
             MessagingCenter.Subscribe<Page, ActionSheetArguments>(subscriber, Page.ActionSheetSignalName, (page, sheet) => Current?.Alerts.Add(sheet));
             MessagingCenter.Subscribe<Page, PromptArguments>(subscriber, Page.PromptSignalName, (page, prompt) => Current?.Alerts.Add(prompt));

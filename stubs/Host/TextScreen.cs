@@ -298,7 +298,7 @@ namespace Host
         }
 
         private static void Focus(VisualElement element, bool focused)
-            => element.SetValue((BindablePropertyKey)typeof(VisualElement).GetField("IsFocusedPropertyKey", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.NonPublic).GetValue(null), focused);
+            => element.SetValue((BindablePropertyKey)typeof(VisualElement).GetField("IsFocusedPropertyKey", System.Reflection.BindingFlags.Static | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic).GetValue(null), focused);
 
         private static void Toggle(object target)
         {
