@@ -23,6 +23,7 @@ namespace GenshinCompanion.Core.ViewModels
             _themeService = themeService;
             ShowDataPrivacySettingsCommand = new MvxAsyncCommand(() => navigationService.Navigate<DataPrivacySettingsViewModel>());
             ShowUsedSoftwareCommand = new MvxAsyncCommand(() => navigationService.Navigate<UsedSoftwareViewModel>());
+            ShowInAppPurchasesCommand = new MvxAsyncCommand(() => navigationService.Navigate<InAppPurchasingViewModel>());
         }
 
         public IReadOnlyList<string> AppThemes { get; } = Names<Theme>("Theme_{0}_Name");
@@ -66,6 +67,7 @@ namespace GenshinCompanion.Core.ViewModels
 
         public IMvxAsyncCommand ShowDataPrivacySettingsCommand { get; }
         public IMvxAsyncCommand ShowUsedSoftwareCommand { get; }
+        public IMvxAsyncCommand ShowInAppPurchasesCommand { get; }
 
         private static IReadOnlyList<string> Names<TEnum>(string key) where TEnum : Enum
             => Enum.GetNames(typeof(TEnum)).Select(name => new TranslateExtension { Text = string.Format(key, name) }.ProvideValue(null)).ToList();

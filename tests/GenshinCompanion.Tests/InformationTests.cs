@@ -33,13 +33,20 @@ namespace GenshinCompanion.Tests
 
         private void OnHanded(string kind, string text) => _handed.Add(kind + ": " + text);
 
+        /// <summary>Starts the app and opens the information page from the menu.</summary>
         private static TestApp Start(Action<TestApp> beforeStart = null)
-            => new TestApp(a => { Settings.AndroidNavigationTutorialShown = true; beforeStart?.Invoke(a); });
+        {
+            var app = new TestApp(a => { Settings.AndroidNavigationTutorialShown = true; beforeStart?.Invoke(a); });
+            app.Do("menu");
+            app.Do("tap " + app.NumberOf("Information"));
+            return app;
+        }
 
-        /// <summary>Opens the settings through the information page's toolbar (its only item).</summary>
+        /// <summary>Opens the information page from the menu, then the settings through its toolbar (its only item).</summary>
         private static void OpenSettings(TestApp app)
         {
-            app.Screen.Render();
+            app.Do("menu");
+            app.Do("tap " + app.NumberOf("Information"));
             app.Do("tap 1");
         }
 
@@ -55,6 +62,11 @@ namespace GenshinCompanion.Tests
                 app.Do("tap " + app.NumberOf("[Help translate the app]"));
                 app.Do("tap " + app.NumberOf("[More from the developer]"));
                 Assert.Equal(new[] { "browser: " + Metadata.TranslationProjectUrl, "browser: " + Metadata.MoreFromDeveloperUrl }, _handed);
+
+                app.Do("tap " + app.NumberOf("[Extend the app]"));
+                Assert.IsType<InAppPurchasingPage>(Top);
+                app.Do("menu");
+                app.Do("tap " + app.NumberOf("Information"));
 
                 app.Do("tap " + app.NumberOf("[Share the app]"));
                 Assert.IsType<ShareAppPage>(Top);
