@@ -32,6 +32,12 @@ namespace GenshinCompanion.Core.Services
         public async Task<bool> VerifyPurchase(string bundleId, string signedData, string signature, string productId, string transactionId)
             => (bool)(await Send(HttpMethod.Post, "api/purchases/verify", new { bundleId, signedData, signature, productId, transactionId }))["valid"];
 
+        public Task AddSponsor(string name, string mail, string productId, decimal value, string app)
+            => Send(HttpMethod.Post, "api/sponsors", new { name, mail, productId, value, app });
+
+        public async Task<List<Sponsor>> GetSponsors(string app)
+            => (await Send(HttpMethod.Get, app == null ? "api/sponsors?scope=all" : "api/sponsors?scope=app&app=" + Uri.EscapeDataString(app))).ToObject<List<Sponsor>>();
+
         public async Task<List<(string Id, string Name)>> GetMapDataOptions()
             => (await Send(HttpMethod.Get, "api/mapdata")).Select(o => ((string)o["id"], (string)o["name"])).ToList();
 

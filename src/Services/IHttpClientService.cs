@@ -19,6 +19,12 @@ namespace GenshinCompanion.Core.Services
         /// <summary>Asks the server whether a purchase is genuine.</summary>
         Task<bool> VerifyPurchase(string bundleId, string signedData, string signature, string productId, string transactionId);
 
+        /// <summary>Lists the sponsor of a paid tip (value: the price paid) under the app key.</summary>
+        Task AddSponsor(string name, string mail, string productId, decimal value, string app);
+
+        /// <summary>The sponsors of the app key, or of all apps when it is null; highest value first.</summary>
+        Task<List<Sponsor>> GetSponsors(string app);
+
         /// <summary>The map data download options the server offers: their ids and names (string keys).</summary>
         Task<List<(string Id, string Name)>> GetMapDataOptions();
 

@@ -37,8 +37,7 @@ namespace GenshinCompanion.Core.ViewModels
             ShareAppCommand = new MvxAsyncCommand(() => _navigationService.Navigate<ShareAppViewModel>());
             ShowTranslationProjectCommand = new MvxAsyncCommand(() => Browser.OpenAsync(Metadata.TranslationProjectUrl));
             ShowMoreFromDeveloperCommand = new MvxAsyncCommand(() => Browser.OpenAsync(Metadata.MoreFromDeveloperUrl));
-            // The purchases issue opens InAppPurchasingPage here.
-            ShowInAppPurchasesCommand = new MvxCommand(() => { });
+            ShowInAppPurchasesCommand = new MvxAsyncCommand(() => _navigationService.Navigate<InAppPurchasingViewModel>());
             SettingsCommand = new MvxAsyncCommand(() => _navigationService.Navigate<SettingsViewModel>());
         }
 
@@ -60,7 +59,7 @@ namespace GenshinCompanion.Core.ViewModels
         public IMvxAsyncCommand ShareAppCommand { get; }
         public IMvxAsyncCommand ShowTranslationProjectCommand { get; }
         public IMvxAsyncCommand ShowMoreFromDeveloperCommand { get; }
-        public IMvxCommand ShowInAppPurchasesCommand { get; }
+        public IMvxAsyncCommand ShowInAppPurchasesCommand { get; }
         public IMvxAsyncCommand SettingsCommand { get; }
 
         private async Task RemoveInAppPurchases()

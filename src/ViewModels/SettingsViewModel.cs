@@ -32,6 +32,7 @@ namespace GenshinCompanion.Core.ViewModels
             ShowCrossPlatformSyncCommand = new MvxAsyncCommand(() => navigationService.Navigate<CrossPlatformSyncViewModel>());
             ShowDataPrivacySettingsCommand = new MvxAsyncCommand(() => navigationService.Navigate<DataPrivacySettingsViewModel>());
             ShowUsedSoftwareCommand = new MvxAsyncCommand(() => navigationService.Navigate<UsedSoftwareViewModel>());
+            ShowInAppPurchasesCommand = new MvxAsyncCommand(() => navigationService.Navigate<InAppPurchasingViewModel>());
         }
 
         public IReadOnlyList<string> AppThemes { get; } = Names<Theme>("Theme_{0}_Name");
@@ -100,6 +101,7 @@ namespace GenshinCompanion.Core.ViewModels
         public IMvxAsyncCommand ShowCrossPlatformSyncCommand { get; }
         public IMvxAsyncCommand ShowDataPrivacySettingsCommand { get; }
         public IMvxAsyncCommand ShowUsedSoftwareCommand { get; }
+        public IMvxAsyncCommand ShowInAppPurchasesCommand { get; }
 
         private static IReadOnlyList<string> Names<TEnum>(string key) where TEnum : Enum
             => Enum.GetNames(typeof(TEnum)).Select(name => new TranslateExtension { Text = string.Format(key, name) }.ProvideValue(null)).ToList();
