@@ -1,5 +1,6 @@
 using System.Collections;
 using System.Collections.Specialized;
+using System.Windows.Input;
 using Xamarin.Forms;
 
 namespace GenshinCompanion.Core.Controls
@@ -15,6 +16,11 @@ namespace GenshinCompanion.Core.Controls
             BindableProperty.Create(nameof(ItemTemplate), typeof(DataTemplate), typeof(ItemsStack), null,
                 propertyChanged: (bindable, oldValue, newValue) => ((ItemsStack)bindable).Rebuild());
 
+        /// <summary>When set, a tap on an item's view runs it with the item.</summary>
+        public static readonly BindableProperty ItemTappedCommandProperty =
+            BindableProperty.Create(nameof(ItemTappedCommand), typeof(ICommand), typeof(ItemsStack), null,
+                propertyChanged: (bindable, oldValue, newValue) => ((ItemsStack)bindable).Rebuild());
+
         public IEnumerable ItemsSource
         {
             get => (IEnumerable)GetValue(ItemsSourceProperty);
@@ -25,6 +31,12 @@ namespace GenshinCompanion.Core.Controls
         {
             get => (DataTemplate)GetValue(ItemTemplateProperty);
             set => SetValue(ItemTemplateProperty, value);
+        }
+
+        public ICommand ItemTappedCommand
+        {
+            get => (ICommand)GetValue(ItemTappedCommandProperty);
+            set => SetValue(ItemTappedCommandProperty, value);
         }
 
         private void OnItemsSourceChanged(IEnumerable oldItems, IEnumerable newItems)
@@ -45,6 +57,7 @@ namespace GenshinCompanion.Core.Controls
                 var template = ItemTemplate is DataTemplateSelector selector ? selector.SelectTemplate(item, this) : ItemTemplate;
                 var view = (View)template.CreateContent();
                 view.BindingContext = item;
+                if (ItemTappedCommand != null) view.GestureRecognizers.Add(new TapGestureRecognizer { Command = ItemTappedCommand, CommandParameter = item });
                 Children.Add(view);
             }
         }

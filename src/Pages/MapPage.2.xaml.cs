@@ -1,8 +1,5 @@
-using Acr.UserDialogs;
-using GenshinCompanion.Core.Cache;
 using GenshinCompanion.Core.Controls;
 using GenshinCompanion.Core.Helpers;
-using GenshinCompanion.Core.Messages;
 using GenshinCompanion.Core.Model.Data;
 using GenshinCompanion.Core.ViewModels;
 using MvvmCross.Forms.Presenters.Attributes;
@@ -15,12 +12,8 @@ using Xamarin.Forms.Xaml;
 
 namespace GenshinCompanion.Core.Pages
 {
-    [MvxMasterDetailPagePresentation(Position = MasterDetailPosition.Detail, WrapInNavigationPage = true)]
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class MapPage : MvxContentPage<MapViewModel>
     {
-        private static readonly object ButtonToggleLock = new object();
-
         /// <summary>
         /// Builds the row template for one map filter entry: icon, name, then a segmented selector
         /// for the filter's current value. Each row's controls bind to a MapFilterEntry through the

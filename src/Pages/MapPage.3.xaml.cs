@@ -8,8 +8,6 @@ namespace GenshinCompanion.Core.Pages
     using GenshinCompanion.Core.Model.Data;
     using GenshinCompanion.Core.ViewModels;
 
-    [XamlCompilation(XamlCompilationOptions.Compile)]
-    [MvxMasterDetailPagePresentation(MasterDetailPosition.Detail, Position = MasterDetailPosition.Detail, WrapInNavigationPage = true)]
     public partial class MapPage : MvxContentPage<MapViewModel>
     {
         /// <summary>

@@ -9,8 +9,6 @@ using GenshinCompanion.Core.Model.Data;
 
 namespace GenshinCompanion.Core.Pages 
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
-    [MvxMasterDetailPagePresentation(MasterDetailPosition.Detail, Position = MasterDetailPosition.Detail, WrapInNavigationPage = true)]
     public partial class MapPage : MvxContentPage<MapViewModel>
     {
         /// <summary>

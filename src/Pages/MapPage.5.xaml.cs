@@ -10,8 +10,6 @@ using GenshinCompanion.Core.Controls;
 
 namespace GenshinCompanion.Core.Pages
 {
-    [MvxMasterDetailPagePresentation(Position = MasterDetailPosition.Detail, WrapInNavigationPage = true)]
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class MapPage : MvxContentPage<MapViewModel>
     {
         private DataTemplate CreateSearchResultTemplate()

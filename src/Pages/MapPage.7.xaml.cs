@@ -14,15 +14,8 @@ using System;
 
 namespace GenshinCompanion.Core.Pages
 {
-    [XamlCompilation( XamlCompilationOptions.Compile )]
-    [MvxMasterDetailPagePresentation( WrapInNavigationPage = true, Position = MasterDetailPosition.Detail )]
     public partial class MapPage : MvxContentPage<MapViewModel>
     {
-        public MapPage()
-        {
-            InitializeComponent();
-        }
-
         /// <summary>
         /// Builds one tappable row per map entry: icon in an auto-width column, name and optional
         /// description filling the rest.

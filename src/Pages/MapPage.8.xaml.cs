@@ -8,16 +8,9 @@ using Xamarin.Forms.Xaml;
 
 namespace GenshinCompanion.Core.Pages
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
-    [MvxMasterDetailPagePresentation(MasterDetailPosition.Detail, WrapInNavigationPage = true)]
     public partial class MapPage : MvxContentPage<ViewModels.MapViewModel>
     {
         private static IValueConverter TimerToBooleanConverter = new TimerToBooleanConverter();
-        public MapPage()
-        {
-            InitializeComponent();
-        }
-
         /// <summary>
         /// The factory runs once for each group shown, so every group gets its own header, wrap and
         /// selector, and the three template lookups repeat each time.

@@ -42,6 +42,16 @@ namespace GenshinCompanion.Core.Pages
 
             InitializeComponent();
 
+            // XAML can't call the template factories: their templates go into the page's resources,
+            // where the XAML (as dynamic resources) and the filter grouping template find them.
+            Resources["DefaultMapFilterEntryDataTemplate"] = CreateFilterEntryTemplate();
+            Resources["RegionMapFilterEntryDataTemplate"] = new DataTemplate(CreateFilterEntryView);
+            Resources["SpecialMapFilterEntryDataTemplate"] = LoadMapSettingsItemTemplate();
+            Resources["MapLevelButtonItemTemplate"] = LoadMapLevelButtonItemTemplate();
+            Resources["SearchResultTemplate"] = CreateSearchResultTemplate();
+            Resources["MapEntryTemplate"] = CreateMapEntryTemplate();
+            Resources["FilterGroupingTemplate"] = CreateFilterGroupingTemplate();
+
             // The order here is the left-to-right slot order, and the array length sets the number
             // of slots.
             _userMarkerButtons = new[]

@@ -12,6 +12,9 @@ namespace GenshinCompanion.Core.Services
         /// <summary>Marks a map entry of the active mode done or not done.</summary>
         void SetDone(int entryId, bool done);
 
+        /// <summary>Replaces the user markers of the active mode.</summary>
+        void SetUserMarkers(List<UserMarker> userMarkers);
+
         /// <summary>The target mode gets a copy of the source mode's save data.</summary>
         void Copy(string sourceMode, string targetMode);
 

@@ -26,6 +26,14 @@ namespace GenshinCompanion.Core.Services
                 all[_appSettings.ActiveMode] = saveData;
             });
 
+        public void SetUserMarkers(List<UserMarker> userMarkers)
+            => Change(all =>
+            {
+                var saveData = Get(all, _appSettings.ActiveMode);
+                saveData.UserMarkers = userMarkers;
+                all[_appSettings.ActiveMode] = saveData;
+            });
+
         // Each stored object is read afresh from the settings, so the modes never share one instance.
         public void Copy(string sourceMode, string targetMode) => Change(all => all[targetMode] = Get(_appSettings.ModeSaveData, sourceMode));
 

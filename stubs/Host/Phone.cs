@@ -148,10 +148,13 @@ namespace Host
             var added = visible.Where(p => !_shown.Contains(p)).ToList();
             // A master-detail page can be laid out only once it has both its parts.
             var enable = visible.Where(p => !(bool)IsPlatformEnabled.GetValue(p) && (!(p is FlyoutPage f) || f.Flyout != null && f.Detail != null)).ToList();
-            if (gone.Count == 0 && added.Count == 0 && enable.Count == 0) return false;
+            // A renderer exists for each view of a page shown; only then do layouts place their children.
+            var views = visible.OfType<ContentPage>().SelectMany(p => Views(p.Content)).Where(v => !(bool)IsPlatformEnabled.GetValue(v)).ToList();
+            if (gone.Count == 0 && added.Count == 0 && enable.Count == 0 && views.Count == 0) return false;
             _shown.Clear();
             _shown.AddRange(visible);
             foreach (var page in gone) page.SendDisappearing();
+            foreach (var view in views) IsPlatformEnabled.SetValue(view, true);
             foreach (var page in enable)
             {
                 IsPlatformEnabled.SetValue(page, true);
@@ -159,6 +162,12 @@ namespace Host
             }
             foreach (var page in added) page.SendAppearing();
             return true;
+        }
+
+        private static IEnumerable<VisualElement> Views(Element element)
+        {
+            if (!(element is VisualElement view)) return Enumerable.Empty<VisualElement>();
+            return new[] { view }.Concat(((IElementController)view).LogicalChildren.SelectMany(Views));
         }
 
         private static void EnsurePlatform()

@@ -1,10 +1,17 @@
 // Stand-in for the phone's screen: prints the page shown as numbered text and carries out the
-// user's commands on it (tap, type, toggle, pick, back, menu, answer, lifecycle, network).
+// user's commands on it (tap, type, toggle, pick, back, menu, answer, map gestures, lifecycle, network).
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using System.Text.RegularExpressions;
+using GenshinCompanion.Core.Controls;
+using GenshinCompanion.Core.Model.Data;
+using GenshinCompanion.Core.ViewModels;
+using Mapsui;
+using Mapsui.Layers;
+using Mapsui.UI.Forms;
 using Plugin.Segmented.Control;
 using Xamarin.Essentials;
 using Xamarin.Essentials.StandIn;
@@ -31,6 +38,7 @@ namespace Host
                 ["back"] = a => Back(),
                 ["menu"] = a => Menu(),
                 ["answer"] = a => Answer(Rest(a, 1)),
+                ["map"] = MapGesture,
                 ["sleep"] = a => Phone.Sleep(),
                 ["resume"] = a => Phone.Resume(),
                 ["online"] = a => DeviceState.SetNetwork(NetworkAccess.Internet, ConnectionProfile.WiFi),
@@ -149,6 +157,9 @@ namespace Host
                 case Slider slider:
                     Line(Number(slider) + " [slider: " + slider.Value.ToString("0.##") + " of " + slider.Minimum + ".." + slider.Maximum + "]");
                     return;
+                case ExtendedMapControl map:
+                    WalkMap(map);
+                    return;
                 case ActivityIndicator busy:
                     if (busy.IsRunning) Line("[busy]", false);
                     return;
@@ -166,10 +177,54 @@ namespace Host
             if (element is View view && view.GestureRecognizers.OfType<TapGestureRecognizer>().Any())
             {
                 Line(Number(view) + " [tap]");
-                Nested(element);
+                // Only its children: a tappable view that is no layout (an image) has nothing more to show.
+                _depth++;
+                foreach (var child in ((IElementController)element).LogicalChildren) Walk(child);
+                _depth--;
                 return;
             }
             foreach (var child in ((IElementController)element).LogicalChildren) Walk(child);
+        }
+
+        /// <summary>The map: where it looks, its zoom and level, then each entry shown on screen.</summary>
+        private void WalkMap(ExtendedMapControl map)
+        {
+            var viewport = map.Map.Navigator.Viewport;
+            var level = (map.BindingContext as MapViewModel)?.SelectedMapLevel?.Level ?? 0;
+            Line(string.Format(CultureInfo.InvariantCulture, "[map: centre {0:0.##}, {1:0.##} | zoom {2:0}% | level {3}]", viewport.CenterX, viewport.CenterY, map.ZoomPercentage, level));
+            var features = map.Map.Layers.OfType<MemoryLayer>().Where(l => l.Enabled).SelectMany(l => l.Features).OfType<PointFeature>()
+                .Where(f => OnScreen(map, f.Point)).ToList();
+            foreach (var feature in features)
+                Line(string.Format(CultureInfo.InvariantCulture, "  * {0} at {1:0.##}, {2:0.##}{3}", ((MapEntry)feature["entry"]).Name, feature.Point.X, feature.Point.Y, (bool)feature["done"] ? " (done)" : string.Empty));
+        }
+
+        private static bool OnScreen(MapControl map, MPoint point)
+        {
+            var viewport = map.Map.Navigator.Viewport;
+            return Math.Abs(point.X - viewport.CenterX) <= viewport.Width * viewport.Resolution / 2
+                   && Math.Abs(point.Y - viewport.CenterY) <= viewport.Height * viewport.Resolution / 2;
+        }
+
+        /// <summary>map tap|doubletap|longtap LON LAT: the gesture on the map shown, at a place on screen.</summary>
+        private void MapGesture(string[] words)
+        {
+            var types = new Dictionary<string, TapType> { ["tap"] = TapType.Single, ["doubletap"] = TapType.Double, ["longtap"] = TapType.Long };
+            if (words.Length != 4 || !types.TryGetValue(words[1].ToLowerInvariant(), out var type)
+                || !double.TryParse(words[2], NumberStyles.Float, CultureInfo.InvariantCulture, out var longitude)
+                || !double.TryParse(words[3], NumberStyles.Float, CultureInfo.InvariantCulture, out var latitude))
+                throw new ArgumentException("usage: map tap|doubletap|longtap LONGITUDE LATITUDE");
+            var map = Find<MapControl>(Phone.VisiblePages().LastOrDefault()) ?? throw new InvalidOperationException("no map is shown");
+            var position = new MPoint(longitude, latitude);
+            if (!OnScreen(map, position)) throw new ArgumentException("that place is not on the screen");
+            map.SendTap(type, position);
+        }
+
+        private static T Find<T>(Element element) where T : VisualElement
+        {
+            if (element is VisualElement visual && !visual.IsVisible) return null;
+            if (element is T found) return found;
+            var children = element is ContentPage page ? new[] { (Element)page.Content } : ((IElementController)element)?.LogicalChildren ?? Enumerable.Empty<Element>();
+            return children.Select(Find<T>).FirstOrDefault(f => f != null);
         }
 
         private void WalkList(ListView list)
@@ -320,6 +375,11 @@ namespace Host
                     break;
                 case SegmentedControl segments:
                     segments.SelectedSegment = IndexOf(segments.Children.Select(c => c.Text).ToList(), item);
+                    break;
+                case Slider slider when slider.IsEnabled:
+                    if (!double.TryParse(item, NumberStyles.Float, CultureInfo.InvariantCulture, out var value) || value < slider.Minimum || value > slider.Maximum)
+                        throw new ArgumentException("no such value: " + item);
+                    slider.Value = value;
                     break;
                 default: throw new ArgumentException("that element has nothing to pick");
             }

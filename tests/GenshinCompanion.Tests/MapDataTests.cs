@@ -19,7 +19,12 @@ namespace GenshinCompanion.Tests
         private static IAppSettings Settings => TestApp.Resolve<IAppSettings>();
         private static ISaveDataService SaveData => TestApp.Resolve<ISaveDataService>();
 
-        private static TestApp Start() => new TestApp(_ => Settings.AndroidNavigationTutorialShown = true);
+        private static TestApp Start()
+        {
+            var app = new TestApp(_ => Settings.AndroidNavigationTutorialShown = true);
+            app.Do("answer OK"); // the map, shown first, says that no map data is downloaded
+            return app;
+        }
 
         private static MapData File(TestApp app, string option) => JsonConvert.DeserializeObject<MapData>(app.Get("api/mapdata/" + option));
 

@@ -151,6 +151,7 @@ namespace GenshinCompanion.Tests
         private static void Open(TestApp app, string menuTitle)
         {
             if (app.Screen.Render().Contains("Navigating the app")) app.Do("tap " + app.NumberOf("[OK]"));
+            if (app.Phone.Alerts.Count > 0) app.Do("answer OK"); // the map, shown first, says that no map data is downloaded
             app.Do("menu");
             app.Do("tap " + app.NumberOf(menuTitle));
         }

@@ -22,7 +22,7 @@ namespace GenshinCompanion.Core.Model.Data
         public string NameKey { get; set; }
 
         [Ignore]
-        public string Name => new TranslateExtension { Text = NameKey }.ProvideValue(null);
+        public virtual string Name => new TranslateExtension { Text = NameKey }.ProvideValue(null);
 
         /// <summary>Free text, may be empty.</summary>
         public string Description { get; set; }

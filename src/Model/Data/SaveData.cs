@@ -7,5 +7,8 @@ namespace GenshinCompanion.Core.Model.Data
     {
         /// <summary>The ids of the map entries marked done.</summary>
         public HashSet<int> DoneEntries { get; set; } = new HashSet<int>();
+
+        /// <summary>The markers the user placed on the map.</summary>
+        public List<UserMarker> UserMarkers { get; set; } = new List<UserMarker>();
     }
 }

@@ -120,6 +120,12 @@ namespace GenshinCompanion.Core.Model.Settings
             set => Preferences.Set(nameof(ShowAddUserMarker), value);
         }
 
+        public Dictionary<string, int> MapFilter
+        {
+            get => GetJson(nameof(MapFilter), new Dictionary<string, int>());
+            set => SetJson(nameof(MapFilter), value);
+        }
+
         public DataPrivacySettings DataPrivacySettings
         {
             get => GetJson(nameof(DataPrivacySettings), new DataPrivacySettings());

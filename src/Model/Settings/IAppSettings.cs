@@ -29,6 +29,8 @@ namespace GenshinCompanion.Core.Model.Settings
         MapInteraction AddUserMarkerAction { get; set; }
         MapLevelSelector MapLevelSelector { get; set; }
         bool ShowAddUserMarker { get; set; }
+        /// <summary>The map filter: the chosen value index of each filter entry, keyed by the entry's key; a missing entry has its default.</summary>
+        Dictionary<string, int> MapFilter { get; set; }
         DataPrivacySettings DataPrivacySettings { get; set; }
         /// <summary>The address of the app's web server.</summary>
         string ServerAddress { get; set; }
