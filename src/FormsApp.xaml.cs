@@ -33,6 +33,7 @@ namespace GenshinCompanion.Core {
 
         public FormsApp() {
             this.InitializeComponent();
+            this.Resources.MergedDictionaries.Add(new Templates.EnemyTemplate());
         }
 
         public static Xamarin.Forms.NavigationPage GetCurrentNavigationPage() {

@@ -1,5 +1,6 @@
 using MvvmCross.Forms.Presenters.Attributes;
 using MvvmCross.Forms.Views;
+using GenshinCompanion.Core.Controls;
 using GenshinCompanion.Core.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -10,6 +11,13 @@ namespace GenshinCompanion.Core.Pages
     [MvxTabbedPagePresentation(TabbedPosition.Tab, WrapInNavigationPage = false)]
     public partial class CollectableGroupingMorePage : MvxContentPage<CollectableGroupingMoreViewModel>
     {
+        public CollectableGroupingMorePage()
+        {
+            InitializeComponent();
+            DataListView.GroupHeaderTemplate = GroupFooterTemplateSelector.InCell(CreateTitleTemplate());
+            DataListView.ItemTemplate = new GroupFooterTemplateSelector((DataTemplate)Resources["RowTemplate"], CreateDescriptionTemplate());
+        }
+
         /// <summary>
         /// Builds a template for title strings; each item itself is the text, so the data source
         /// must be a sequence of strings.

@@ -3,7 +3,6 @@ using FFImageLoading.Forms;
 using FFImageLoading.Transformations;
 using GenshinCompanion.Core.Controls;
 using GenshinCompanion.Core.Extensions;
-using GenshinCompanion.Core.Models;
 using GenshinCompanion.Core.ViewModels;
 using GenshinCompanion.Resources;
 using MvvmCross;
@@ -16,9 +15,16 @@ using Xamarin.Forms.Xaml;
 namespace GenshinCompanion.Core.Pages
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    [MvxTabbedPagePresentation(Position = TabbedPosition.Root, WrapInNavigationPage = false)]
+    [MvxTabbedPagePresentation(Position = TabbedPosition.Tab, WrapInNavigationPage = false)]
     public partial class CollectableGroupingPage : MvvmCross.Forms.Views.MvxContentPage<CollectableGroupingViewModel>
     {
+        public CollectableGroupingPage()
+        {
+            InitializeComponent();
+            DataListView.GroupHeaderTemplate = GroupFooterTemplateSelector.InCell(CreateGroupHeaderTemplate());
+            DataListView.ItemTemplate = new GroupFooterTemplateSelector((DataTemplate)Resources["RowTemplate"], CreateGroupFooterTemplate());
+        }
+
         private static DataTemplate CreateGroupHeaderTemplate()
         {
             // The factory runs once per header realised, so each group gets its own grid and label

@@ -1,11 +1,20 @@
 namespace GenshinCompanion.Core.Pages
 {
+    using MvvmCross.Forms.Presenters.Attributes;
     using MvvmCross.Forms.Views;
     using Xamarin.Forms;
     using GenshinCompanion.Core.ViewModels;
 
+    [MvxTabbedPagePresentation(TabbedPosition.Tab, WrapInNavigationPage = false)]
     public partial class CollectableMorePage : MvxContentPage<CollectableMoreViewModel>
     {
+        public CollectableMorePage()
+        {
+            InitializeComponent();
+            DataListView.HeaderTemplate = TitleItemTemplate;
+            DataListView.FooterTemplate = DescriptionItemTemplate;
+        }
+
         /// <summary>
         /// Template showing an item as a bold, centred heading.
         /// </summary>

@@ -1,11 +1,20 @@
 using Xamarin.Forms;
+using MvvmCross.Forms.Presenters.Attributes;
 using MvvmCross.Forms.Views;
 using GenshinCompanion.Core.ViewModels;
 
 namespace GenshinCompanion.Core.Pages
 {
+    [MvxTabbedPagePresentation(TabbedPosition.Tab, WrapInNavigationPage = false)]
     public partial class CollectablePage : MvxContentPage<CollectableViewModel>
     {
+        public CollectablePage()
+        {
+            InitializeComponent();
+            DataListView.HeaderTemplate = CreateTitleItemTemplate();
+            DataListView.FooterTemplate = CreateDescriptionItemTemplate();
+        }
+
         private static DataTemplate CreateTitleItemTemplate()
         {
             // The factory runs once per realized item, so each row gets its own Grid and Label;

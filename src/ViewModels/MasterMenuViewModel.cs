@@ -26,6 +26,8 @@ namespace GenshinCompanion.Core.ViewModels
         /// <summary>The menu's entries in menu order; the first is the page shown at start.</summary>
         internal static readonly MenuEntry[] Entries =
         {
+            new MenuEntry("CollectableRootPage_Title", typeof(CollectableRootViewModel)),
+            new MenuEntry("CollectableMoreTabPage_Title", typeof(CollectableMoreTabViewModel)),
             new MenuEntry("InAppPurchasingPage_Title", typeof(InAppPurchasingViewModel)),
             new MenuEntry("InAppPurchasingTabsPage_Title", typeof(InAppPurchasingTabsViewModel)),
             new MenuEntry("SponsorRootPage_Title", typeof(SponsorRootViewModel)),

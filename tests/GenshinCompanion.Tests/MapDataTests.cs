@@ -67,11 +67,11 @@ namespace GenshinCompanion.Tests
                 app.Do("tap " + app.NumberOf("Underground"));
                 TapForAlert(app, "Download");
                 app.Do("answer OK");
-                Assert.Equal(13, TestApp.Resolve<IMapEntryDatabaseRepository>().GetAll().Count);
+                Assert.Equal(17, TestApp.Resolve<IMapEntryDatabaseRepository>().GetAll().Count);
 
                 app.StopBackend();
                 Assert.Contains("could not be downloaded", TapForAlert(app, "Download"));
-                Assert.Equal(13, TestApp.Resolve<IMapEntryDatabaseRepository>().GetAll().Count);
+                Assert.Equal(17, TestApp.Resolve<IMapEntryDatabaseRepository>().GetAll().Count);
             }
         }
 
@@ -201,7 +201,7 @@ namespace GenshinCompanion.Tests
             {
                 var service = TestApp.Resolve<IMapDataService>();
                 service.Import(new[] { File(app, "overworld"), File(app, "underground") });
-                Assert.Equal(9, TestApp.Resolve<IMapEntryTypeDatabaseRepository>().GetAll().Count);
+                Assert.Equal(13, TestApp.Resolve<IMapEntryTypeDatabaseRepository>().GetAll().Count);
                 Assert.Equal(new[] { "standard", "master" }, TestApp.Resolve<IModeDatabaseRepository>().GetAll().Select(m => m.Id));
 
                 service.Import(new[] { File(app, "overworld") });
