@@ -1,3 +1,4 @@
+using System;
 using GenshinCompanion.Core.Model.Settings;
 using GenshinCompanion.Core.Repositories;
 using GenshinCompanion.Core.Services;
@@ -29,6 +30,7 @@ namespace GenshinCompanion.Core
             ioc.LazyConstructAndRegisterSingleton<ITipsAndTricksDatabaseRepository, TipsAndTricksDatabaseRepository>();
             ioc.LazyConstructAndRegisterSingleton<IMapDataService, MapDataService>();
             ioc.LazyConstructAndRegisterSingleton<ISaveDataService, SaveDataService>();
+            ioc.RegisterSingleton(TimeProvider.System);
 
             // The tracking service forgets its state on a restart, so the stored choices are applied at every start.
             var privacy = ioc.Resolve<IAppSettings>().DataPrivacySettings;

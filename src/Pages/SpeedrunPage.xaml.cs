@@ -83,6 +83,14 @@ namespace GenshinCompanion.Core.Pages
             };
         }
 
+        protected override bool OnBackButtonPressed()
+        {
+            // With a run going the back is taken here and the user asked; leaving ends the run.
+            if (!ViewModel.RunIsGoing) return base.OnBackButtonPressed();
+            _ = ViewModel.ShouldNavigateBack();
+            return true;
+        }
+
         private void OnDeviceMarginsChanged(object sender, EventArgs e)
         {
             UpdateSafeAreaMargins();

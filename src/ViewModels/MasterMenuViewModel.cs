@@ -30,6 +30,7 @@ namespace GenshinCompanion.Core.ViewModels
             new MenuEntry("InAppPurchasingTabsPage_Title", typeof(InAppPurchasingTabsViewModel)),
             new MenuEntry("SponsorRootPage_Title", typeof(SponsorRootViewModel)),
             new MenuEntry("StatisticPage_Title", typeof(StatisticViewModel)),
+            new MenuEntry("SpeedrunPage_Title", typeof(SpeedrunViewModel)),
             new MenuEntry("MapDownloadPage_Title", typeof(MapDownloadViewModel)),
             new MenuEntry("InformationPage_Title", typeof(InformationViewModel))
         };
@@ -46,6 +47,12 @@ namespace GenshinCompanion.Core.ViewModels
 
         public IMvxAsyncCommand ShowPageCommand { get; }
 
-        private Task ShowPage(MenuEntry entry) => _navigationService.Navigate(entry.ViewModelType);
+        /// <summary>Opens the entry's page once a speedrun going on the page shown may be left.</summary>
+        private async Task ShowPage(MenuEntry entry)
+        {
+            var speedrun = FormsApp.GetCurrentActiveViewModel<SpeedrunViewModel>();
+            if (speedrun != null && !await speedrun.ShouldNavigateNewPage()) return;
+            await _navigationService.Navigate(entry.ViewModelType);
+        }
     }
 }
