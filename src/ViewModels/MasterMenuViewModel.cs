@@ -28,12 +28,12 @@ namespace GenshinCompanion.Core.ViewModels
         {
             new MenuEntry("CollectableRootPage_Title", typeof(CollectableRootViewModel)),
             new MenuEntry("CollectableMoreTabPage_Title", typeof(CollectableMoreTabViewModel)),
-            new MenuEntry("InAppPurchasingPage_Title", typeof(InAppPurchasingViewModel)),
-            new MenuEntry("InAppPurchasingTabsPage_Title", typeof(InAppPurchasingTabsViewModel)),
-            new MenuEntry("SponsorRootPage_Title", typeof(SponsorRootViewModel)),
             new MenuEntry("StatisticPage_Title", typeof(StatisticViewModel)),
             new MenuEntry("SpeedrunPage_Title", typeof(SpeedrunViewModel)),
             new MenuEntry("MapDownloadPage_Title", typeof(MapDownloadViewModel)),
+            new MenuEntry("InAppPurchasingPage_Title", typeof(InAppPurchasingViewModel)),
+            new MenuEntry("InAppPurchasingTabsPage_Title", typeof(InAppPurchasingTabsViewModel)),
+            new MenuEntry("SponsorRootPage_Title", typeof(SponsorRootViewModel)),
             new MenuEntry("InformationPage_Title", typeof(InformationViewModel))
         };
 
