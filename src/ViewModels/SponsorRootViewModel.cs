@@ -6,7 +6,6 @@ using GenshinCompanion.Core.Resources;
 using GenshinCompanion.Core.Services;
 using GenshinCompanion.Resources;
 using MvvmCross.Navigation;
-using MvvmCross.ViewModels;
 using Xamarin.Forms;
 
 namespace GenshinCompanion.Core.ViewModels
@@ -15,16 +14,14 @@ namespace GenshinCompanion.Core.ViewModels
     /// The sponsors' tabbed root: downloads the sponsors of this app and of all apps, and opens
     /// their tabs and the tips tab when it first appears.
     /// </summary>
-    public class SponsorRootViewModel : MvxViewModel
+    public class SponsorRootViewModel : TabbedRootViewModel
     {
-        private readonly IMvxNavigationService _navigationService;
         private readonly IHttpClientService _httpClientService;
         private Task<List<Sponsor>> _thisApp, _allApps;
-        private bool _opened;
 
         public SponsorRootViewModel(IMvxNavigationService navigationService, IHttpClientService httpClientService)
+            : base(navigationService)
         {
-            _navigationService = navigationService;
             _httpClientService = httpClientService;
         }
 
@@ -35,19 +32,11 @@ namespace GenshinCompanion.Core.ViewModels
             return base.Initialize();
         }
 
-        public override void ViewAppearing()
+        protected override async Task OpenTabs()
         {
-            base.ViewAppearing();
-            if (_opened) return;
-            _opened = true;
-            _ = OpenTabs();
-        }
-
-        private async Task OpenTabs()
-        {
-            await _navigationService.Navigate<SponsorViewModel, SponsorViewModel.SponsorList>(new SponsorViewModel.SponsorList(false, _thisApp));
-            await _navigationService.Navigate<SponsorViewModel, SponsorViewModel.SponsorList>(new SponsorViewModel.SponsorList(true, _allApps));
-            await _navigationService.Navigate<SponsorPurchaseViewModel>();
+            await NavigationService.Navigate<SponsorViewModel, SponsorViewModel.SponsorList>(new SponsorViewModel.SponsorList(false, _thisApp));
+            await NavigationService.Navigate<SponsorViewModel, SponsorViewModel.SponsorList>(new SponsorViewModel.SponsorList(true, _allApps));
+            await NavigationService.Navigate<SponsorPurchaseViewModel>();
             try
             {
                 await Task.WhenAll(_thisApp, _allApps);
