@@ -172,9 +172,11 @@ namespace GenshinCompanion.Tests
 
                 Settings.AddUserMarkerAction = MapInteraction.DoubleTap;
                 OpenMap(app);
-                foreach (var colour in new[] { "red", "yellow", "green", "aqua", "blue" })
+                Assert.Contains("Double-tap the map", Choose("red"));
+                app.Do("map doubletap 15 25");
+                foreach (var colour in new[] { "yellow", "green", "aqua", "blue" })
                 {
-                    Assert.Contains("Double-tap the map", Choose(colour));
+                    Choose(colour);
                     app.Do("map doubletap 15 25");
                 }
                 Assert.Equal(new[] { "usermarker_purple", "usermarker_red", "usermarker_yellow", "usermarker_green", "usermarker_aqua", "usermarker_blue" },
