@@ -30,6 +30,7 @@ namespace GenshinCompanion.Core
             ioc.LazyConstructAndRegisterSingleton<ITipsAndTricksDatabaseRepository, TipsAndTricksDatabaseRepository>();
             ioc.LazyConstructAndRegisterSingleton<IMapDataService, MapDataService>();
             ioc.LazyConstructAndRegisterSingleton<ISaveDataService, SaveDataService>();
+            ioc.LazyConstructAndRegisterSingleton<IReportMessageService, ReportMessageService>();
             ioc.RegisterSingleton(TimeProvider.System);
 
             // The tracking service forgets its state on a restart, so the stored choices are applied at every start.

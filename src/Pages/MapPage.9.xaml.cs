@@ -1,12 +1,10 @@
 using FFImageLoading.Forms;
 using FFImageLoading.Transformations;
 using GenshinCompanion.Core.Constants;
+using static GenshinCompanion.Core.Constants.Animations;
 using GenshinCompanion.Core.Controls.FastLayer;
 using GenshinCompanion.Core.Model.Data;
-using GenshinCompanion.Core.Observables;
 using GenshinCompanion.Core.Services;
-using GenshinCompanion.Core.Services.Backend;
-using GenshinCompanion.Core.Storage;
 using GenshinCompanion.Core.ViewModels;
 using MvvmCross;
 using MvvmCross.Forms.Presenters.Attributes;

@@ -1,6 +1,7 @@
 #pragma warning disable 1591
 
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using GenshinCompanion.Core.Controls;
@@ -90,6 +91,7 @@ namespace GenshinCompanion.Core.Pages
                 ViewModel.UpdateLayerForType += OnUpdateLayerForType;
 
                 ViewModel.PropertyChanged += OnViewModelPropertyChanged;
+                Mvx.IoCProvider.Resolve<IReportMessageService>().ReportReceived += MessageService_ReportReceived;
 
                 ShowUserMarkersButton.IsVisible = ViewModel.ShowAddUserMarker;
 
@@ -115,6 +117,7 @@ namespace GenshinCompanion.Core.Pages
                 _deviceInfo.DeviceMarginsChanged -= OnDeviceMarginsChanged;
 
                 ViewModel.PropertyChanged -= OnViewModelPropertyChanged;
+                Mvx.IoCProvider.Resolve<IReportMessageService>().ReportReceived -= MessageService_ReportReceived;
                 ViewModel.UpdateLayerForType -= OnUpdateLayerForType;
                 ViewModel.NavigateToMapPosition -= OnNavigateToMapPosition;
 
@@ -137,6 +140,12 @@ namespace GenshinCompanion.Core.Pages
         private void OnDeviceMarginsChanged(object sender, EventArgs e)
         {
             UpdateSafeAreaMargins();
+        }
+
+        /// <summary>Shows on the map the entries the filter set selects.</summary>
+        private void FilterEntries(Dictionary<string, int> filterSet)
+        {
+            ViewModel.ShowFilterSet(filterSet);
         }
 
         private void OnUpdateLayerForType(object sender, string type)

@@ -50,6 +50,12 @@ namespace GenshinCompanion.Core.Services
         public async Task<Dictionary<string, SaveData>> DownloadSaveData(string syncId)
             => (await Send(HttpMethod.Get, "api/sync/" + Uri.EscapeDataString(syncId))).ToObject<Dictionary<string, SaveData>>();
 
+        public Task AddReport(MapReport report)
+            => Send(HttpMethod.Post, "api/reports", report);
+
+        public async Task<List<MapReport>> GetReports(string region)
+            => (await Send(HttpMethod.Get, "api/reports?region=" + Uri.EscapeDataString(region))).ToObject<List<MapReport>>();
+
         /// <summary>The address of a path on the server.</summary>
         protected Uri ServerUri(string path) => new Uri(new Uri(_appSettings.ServerAddress), path);
 

@@ -36,5 +36,11 @@ namespace GenshinCompanion.Core.Services
 
         /// <summary>The save data stored under a sync id; an unknown id throws HttpRequestException with status NotFound.</summary>
         Task<Dictionary<string, SaveData>> DownloadSaveData(string syncId);
+
+        /// <summary>Sends a user's map report; the server stamps its time.</summary>
+        Task AddReport(MapReport report);
+
+        /// <summary>The reports the server holds for a map (its name on the server).</summary>
+        Task<List<MapReport>> GetReports(string region);
     }
 }

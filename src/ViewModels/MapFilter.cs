@@ -5,6 +5,12 @@ using MvvmCross.ViewModels;
 
 namespace GenshinCompanion.Core.ViewModels
 {
+    /// <summary>The filter sets the map keeps: <see cref="Category"/> is the one the filter view shows.</summary>
+    public enum MapFilterCategories
+    {
+        Category
+    }
+
     /// <summary>One entry of the map filter: an entry type shown or hidden, or a choice among values.</summary>
     public class MapFilterEntry : MvxNotifyPropertyChanged
     {

@@ -9,6 +9,8 @@ using GenshinCompanion.Core.Repositories;
 using GenshinCompanion.Core.Resources;
 using GenshinCompanion.Core.Services;
 using GenshinCompanion.Resources;
+using Mapsui;
+using Microsoft.AppCenter.Crashes;
 using MvvmCross.Commands;
 using MvvmCross.Navigation;
 using MvvmCross.ViewModels;
@@ -18,7 +20,8 @@ namespace GenshinCompanion.Core.ViewModels
 {
     /// <summary>
     /// The map: the entries of each type that the filters, the level and the active mode's save
-    /// data allow, the search, the selected entry and the user markers.
+    /// data allow, the search, the selected entry and the user markers; the community view of the reports the
+    /// server holds, and the user's reports on teleporters.
     /// </summary>
     public class MapViewModel : MvxViewModel
     {
@@ -47,6 +50,8 @@ namespace GenshinCompanion.Core.ViewModels
         private readonly ISaveDataService _saveDataService;
         private readonly IAppSettings _appSettings;
         private readonly IMvxNavigationService _navigationService;
+        private readonly IHttpClientService _httpClientService;
+        private readonly IReportMessageService _reportService;
 
         private List<MapEntry> _entries = new List<MapEntry>();
         private List<string> _layerTypes = new List<string>(UserMarkerTypes);
@@ -61,15 +66,23 @@ namespace GenshinCompanion.Core.ViewModels
         private MapEntry _selectedEntry;
         private bool _showPopup, _showSelectionPopup, _showFilterPopup, _showSearchResults;
         private string _chosenUserMarkerType;
+        private bool _communityDataVisibility;
+        private string _lastUpdatedBy;
+        private DateTime? _lastUpdated;
 
         public MapViewModel(IMapEntryDatabaseRepository entryRepository, IMapEntryTypeDatabaseRepository typeRepository,
-            ISaveDataService saveDataService, IAppSettings appSettings, IMvxNavigationService navigationService)
+            ISaveDataService saveDataService, IAppSettings appSettings, IMvxNavigationService navigationService,
+            IHttpClientService httpClientService, IReportMessageService reportService)
         {
             _entryRepository = entryRepository;
             _typeRepository = typeRepository;
             _saveDataService = saveDataService;
             _appSettings = appSettings;
             _navigationService = navigationService;
+            _httpClientService = httpClientService;
+            _reportService = reportService;
+            User = new LocalUser(appSettings, httpClientService);
+            TeleportComponent = new TeleportComponent(User, type => UpdateLayerForType?.Invoke(this, type));
 
             SelectMapLevelCommand = new MvxCommand<MapLevel>(SelectMapLevel);
             NextMapLevelCommand = new MvxCommand(() => SelectMapLevel(MapLevels[(MapLevels.IndexOf(SelectedMapLevel) + 1) % MapLevels.Count]), () => MapLevels.Count > 0);
@@ -84,6 +97,7 @@ namespace GenshinCompanion.Core.ViewModels
             ResetFilterCommand = new MvxCommand(() => ForEachFilterEntry(e => e.CurrentValueIndex = e.DefaultValueIndex));
             SaveFilterCommand = new MvxCommand(SaveFilter);
             CloseFilterCommand = new MvxCommand(() => { ApplyStoredFilter(); ShowFilterPopup = false; });
+            ReportCommand = new MvxCommand<string>(Report);
         }
 
         public event NavigateToMapPositionEventHandler NavigateToMapPosition;
@@ -123,7 +137,8 @@ namespace GenshinCompanion.Core.ViewModels
             groups.Add(new MapFilterGroup(Translate("MapFilterGrouping_usermarkers"),
                 UserMarkerTypes.Select(t => new MapFilterEntry(t, t + ".png", Translate("MapFilterEntry_" + t), null, 1)).ToList()));
             FilterGroups = groups;
-            _filter = _appSettings.MapFilter;
+            ActiveFilterData[MapFilterCategories.Category] = _filter = _appSettings.MapFilter;
+            SelectedRegion = new MapRegion(_entries.FirstOrDefault()?.Map);
             ApplyStoredFilter();
             return Task.CompletedTask;
         }
@@ -142,7 +157,10 @@ namespace GenshinCompanion.Core.ViewModels
             await _navigationService.Navigate<MapDownloadViewModel>();
         }
 
-        /// <summary>The entries of a type on the selected level that the filter and the save data let the map show.</summary>
+        /// <summary>
+        /// The entries of a type on the selected level that the filter and the save data let the map show: the map
+        /// data's but those whose marker is taken off, or in the community view the community's markers.
+        /// </summary>
         public IEnumerable<MapEntry> GetShownEntries(string type)
         {
             if (FilterValue(type, 1) == 0) return Enumerable.Empty<MapEntry>();
@@ -150,7 +168,8 @@ namespace GenshinCompanion.Core.ViewModels
             var saveData = _saveDataService.GetActive();
             if (UserMarkerTypes.Contains(type)) return saveData.UserMarkers.Where(m => m.Type == type && m.Level == level);
             var showDone = FilterValue(ShowDoneKey, ShowDoneAll);
-            return _entries.Where(e => e.Type == type && e.Level == level
+            var source = CommunityDataVisibility ? CommunityObject.Markers : _entries.Where(TeleportComponent.Shows());
+            return source.Where(e => e.Type == type && e.Level == level
                                        && (showDone == ShowDoneAll || saveData.DoneEntries.Contains(e.Id) == (showDone == ShowDoneDone))).ToList();
         }
 
@@ -289,6 +308,7 @@ namespace GenshinCompanion.Core.ViewModels
                 SetProperty(ref _selectedEntry, value);
                 RaisePropertyChanged(nameof(IsUserMarkerSelected));
                 RaisePropertyChanged(nameof(IsMapEntrySelected));
+                RaisePropertyChanged(nameof(IsTeleporterSelected));
                 RaisePropertyChanged(nameof(SelectedEntryDone));
                 RaisePropertyChanged(nameof(UserMarkerName));
                 RaisePropertyChanged(nameof(UserMarkerDescription));
@@ -452,8 +472,20 @@ namespace GenshinCompanion.Core.ViewModels
             var filter = new Dictionary<string, int>();
             ForEachFilterEntry(e => filter[e.Key] = e.CurrentValueIndex);
             _filter = filter;
-            _appSettings.MapFilter = filter;
+            if (CommunityDataVisibility) CommunityObject.Theme = filter;
+            else _appSettings.MapFilter = ActiveFilterData[MapFilterCategories.Category] = filter;
             ShowFilterPopup = false;
+            UpdateAllLayers();
+        }
+
+        /// <summary>The filter set of each view; the filter popup saves into the one shown.</summary>
+        public Dictionary<MapFilterCategories, Dictionary<string, int>> ActiveFilterData { get; } = new Dictionary<MapFilterCategories, Dictionary<string, int>>();
+
+        /// <summary>Shows on the map the entries a filter set selects.</summary>
+        public void ShowFilterSet(Dictionary<string, int> filterSet)
+        {
+            _filter = filterSet;
+            ApplyStoredFilter();
             UpdateAllLayers();
         }
 
@@ -462,6 +494,82 @@ namespace GenshinCompanion.Core.ViewModels
         private void ForEachFilterEntry(Action<MapFilterEntry> action)
         {
             foreach (var entry in FilterGroups.SelectMany(g => g.Entries)) action(entry);
+        }
+
+        #endregion
+
+        #region Community and reports
+
+        /// <summary>True while the community view is shown; showing it loads the reports the server holds for the map.</summary>
+        public bool CommunityDataVisibility
+        {
+            get => _communityDataVisibility;
+            set
+            {
+                if (SetProperty(ref _communityDataVisibility, value) && value) _ = LoadCommunityData();
+            }
+        }
+
+        public CommunityData CommunityObject { get; } = new CommunityData();
+
+        /// <summary>The map shown: the map of the map data's entries.</summary>
+        public MapRegion SelectedRegion { get; private set; }
+
+        public LocalUser User { get; }
+
+        /// <summary>Whether the user's reports are sent to the server.</summary>
+        public bool UserSync => _appSettings.UserSync;
+
+        public TeleportComponent TeleportComponent { get; }
+
+        /// <summary>Who sent the latest report on the map, and when (UTC).</summary>
+        public string LastUpdatedBy
+        {
+            get => _lastUpdatedBy;
+            set => SetProperty(ref _lastUpdatedBy, value);
+        }
+
+        public DateTime? LastUpdated
+        {
+            get => _lastUpdated;
+            set => SetProperty(ref _lastUpdated, value);
+        }
+
+        public bool IsTeleporterSelected => IsMapEntrySelected && SelectedEntry.Type == "teleporter";
+
+        /// <summary>A report button's command (the name of a <see cref="ReportEventArgs.ReportType"/>): reports the selected teleporter's place.</summary>
+        public IMvxCommand ReportCommand { get; }
+
+        private void Report(string type)
+        {
+            var teleporter = SelectedEntry;
+            CloseAll();
+            TeleportComponent.Reported = teleporter;
+            _reportService.Report(new ReportEventArgs((ReportEventArgs.ReportType)Enum.Parse(typeof(ReportEventArgs.ReportType), type),
+                new MPoint(teleporter.Longitude, teleporter.Latitude)));
+        }
+
+        /// <summary>The community's markers: on each reported place's map entry, its latest report.</summary>
+        private async Task LoadCommunityData()
+        {
+            try
+            {
+                var reports = (await _httpClientService.GetReports(SelectedRegion.NetworkName)).OrderBy(r => r.Time).ToList();
+                CommunityObject.Markers = reports.GroupBy(r => (r.Longitude, r.Latitude)).Select(g => g.Last())
+                    .Select(r => (Report: r, Entry: _entries.FirstOrDefault(e => e.Map == r.Region && e.Longitude == r.Longitude && e.Latitude == r.Latitude)))
+                    .Where(m => m.Entry != null).Select(m => (MapEntry)new CommunityMarker(m.Entry, m.Report)).ToList();
+                if (reports.Count > 0)
+                {
+                    LastUpdatedBy = reports.Last().Reporter;
+                    LastUpdated = reports.Last().Time;
+                }
+                UpdateAllLayers();
+            }
+            catch (Exception e)
+            {
+                Crashes.TrackError(e);
+                await Alert(AppResources.AlertDialog_Title_Error, Translate("MapPage_Community_LoadError"));
+            }
         }
 
         #endregion

@@ -97,6 +97,13 @@ namespace GenshinCompanion.Core.ViewModels
             set => _appSettings.ShowAddUserMarker = value;
         }
 
+        /// <summary>Whether the user's map reports are sent to the server.</summary>
+        public bool UserSync
+        {
+            get => _appSettings.UserSync;
+            set => _appSettings.UserSync = value;
+        }
+
         public IMvxAsyncCommand ShowModeSaveSyncCommand { get; }
         public IMvxAsyncCommand ShowCrossPlatformSyncCommand { get; }
         public IMvxAsyncCommand ShowDataPrivacySettingsCommand { get; }

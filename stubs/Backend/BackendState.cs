@@ -1,4 +1,5 @@
 // Stand-in for the app's web server: the state it keeps (in memory, or in a JSON file when --state is given).
+using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Text.Json;
@@ -14,12 +15,23 @@ namespace Backend
         public decimal Value { get; set; }
     }
 
+    public sealed class ReportEntry
+    {
+        public string Type { get; set; }
+        public double Longitude { get; set; }
+        public double Latitude { get; set; }
+        public string Region { get; set; }
+        public string Reporter { get; set; }
+        public DateTime Time { get; set; }
+    }
+
     public sealed class BackendState
     {
         public HashSet<string> Ids { get; set; } = new HashSet<string>();
         public Dictionary<string, int> Visits { get; set; } = new Dictionary<string, int>();
         public List<SponsorEntry> Sponsors { get; set; } = new List<SponsorEntry>();
         public Dictionary<string, string> Saves { get; set; } = new Dictionary<string, string>();
+        public List<ReportEntry> Reports { get; set; } = new List<ReportEntry>();
 
         private string _file;
 

@@ -16,6 +16,7 @@ namespace Backend
     public sealed record IdRequest(string Id);
     public sealed record SponsorRequest(string Name, string Mail, string ProductId, decimal Value, string App);
     public sealed record MapOption(string Id, string Name, string File);
+    public sealed record ReportRequest(string Type, double Longitude, double Latitude, string Region, string Reporter);
 
     public static class BackendServer
     {
@@ -148,6 +149,35 @@ namespace Backend
                     return state.Saves.TryGetValue(id, out var json)
                         ? Results.Text(json, "application/json", Encoding.UTF8)
                         : Results.NotFound();
+            });
+
+            // A user's map report; the server stamps the time.
+            server.MapPost("/api/reports", (ReportRequest body) =>
+            {
+                if (body == null || string.IsNullOrWhiteSpace(body.Type) || string.IsNullOrWhiteSpace(body.Region))
+                    return Results.BadRequest();
+                lock (state)
+                {
+                    state.Reports.Add(new ReportEntry
+                    {
+                        Type = body.Type, Longitude = body.Longitude, Latitude = body.Latitude,
+                        Region = body.Region, Reporter = body.Reporter ?? "", Time = DateTime.UtcNow,
+                    });
+                    state.Save();
+                }
+                return Results.Ok(new { ok = true });
+            });
+
+            server.MapGet("/api/reports", (string region) =>
+            {
+                if (string.IsNullOrWhiteSpace(region))
+                    return Results.BadRequest();
+                lock (state)
+                    return Results.Ok(state.Reports.Where(r => r.Region == region).Select(r => new
+                    {
+                        type = r.Type, longitude = r.Longitude, latitude = r.Latitude,
+                        region = r.Region, reporter = r.Reporter, time = r.Time,
+                    }).ToList());
             });
 
             server.MapGet("/api/mapdata", () =>

@@ -17,10 +17,10 @@ namespace GenshinCompanion.Tests
         private static IAppSettings Settings => TestApp.Resolve<IAppSettings>();
         private static ISaveDataService SaveData => TestApp.Resolve<ISaveDataService>();
 
-        private static MapPage Page(TestApp app) => app.Phone.VisiblePages().OfType<MapPage>().Single();
+        internal static MapPage Page(TestApp app) => app.Phone.VisiblePages().OfType<MapPage>().Single();
 
         /// <summary>A start with both map data files imported and the map open.</summary>
-        private static TestApp StartWithMap()
+        internal static TestApp StartWithMap()
         {
             var app = new TestApp(_ => Settings.AndroidNavigationTutorialShown = true);
             app.Do("answer OK");
@@ -29,16 +29,16 @@ namespace GenshinCompanion.Tests
             return app;
         }
 
-        private static string OpenMap(TestApp app)
+        internal static string OpenMap(TestApp app)
         {
             app.Do("menu");
             return app.Do("tap 1");
         }
 
-        private static string Tap(TestApp app, string text) => app.Do("tap " + app.NumberOf(text));
+        internal static string Tap(TestApp app, string text) => app.Do("tap " + app.NumberOf(text));
 
         /// <summary>Taps the tappable row holding the text (the numbered line before it).</summary>
-        private static string TapRow(TestApp app, string text)
+        internal static string TapRow(TestApp app, string text)
             => app.Do("tap " + (int.Parse(app.Screen.Render().Split('\n').Select(l => l.Trim()).First(l => l.Length > 0 && char.IsDigit(l[0]) && l.Contains(text)).Split(' ')[0]) - 1));
 
         [Fact]
@@ -216,7 +216,8 @@ namespace GenshinCompanion.Tests
 
                 Settings.MapLevelSelector = MapLevelSelector.None;
                 OpenMap(app);
-                Assert.DoesNotContain("[tap]", app.Screen.Render());
+                screen = app.Screen.Render();
+                Assert.DoesNotContain("[tap]", screen.Substring(screen.IndexOf("[search:")));
             }
         }
 

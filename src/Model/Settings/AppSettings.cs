@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using GenshinCompanion.Core.Helpers;
 using GenshinCompanion.Core.Model.Data;
+using GenshinCompanion.Core.Services;
 using GenshinCompanion.Resources;
 using Newtonsoft.Json;
 using Xamarin.Essentials;
@@ -22,6 +23,9 @@ namespace GenshinCompanion.Core.Model.Settings
             { nameof(AddUserMarkerAction), Model.Settings.MapInteraction.LongTap },
             { nameof(MapLevelSelector), Model.Settings.MapLevelSelector.RightBoth },
             { nameof(ShowAddUserMarker), true },
+            { nameof(UserSync), true },
+            { nameof(UserForename), "Player" },
+            { nameof(UserSurname), "" },
             { nameof(ServerAddress), "http://127.0.0.1:5080/" }
         };
 
@@ -130,6 +134,30 @@ namespace GenshinCompanion.Core.Model.Settings
         {
             get => GetJson(nameof(DataPrivacySettings), new DataPrivacySettings());
             set => SetJson(nameof(DataPrivacySettings), value);
+        }
+
+        public bool UserSync
+        {
+            get => Preferences.Get(nameof(UserSync), (bool)DefaultUserValues[nameof(UserSync)]);
+            set => Preferences.Set(nameof(UserSync), value);
+        }
+
+        public string UserForename
+        {
+            get => Preferences.Get(nameof(UserForename), (string)DefaultUserValues[nameof(UserForename)]);
+            set => Preferences.Set(nameof(UserForename), value);
+        }
+
+        public string UserSurname
+        {
+            get => Preferences.Get(nameof(UserSurname), (string)DefaultUserValues[nameof(UserSurname)]);
+            set => Preferences.Set(nameof(UserSurname), value);
+        }
+
+        public Dictionary<ReportEventArgs.ReportType, List<MapPin>> UserReports
+        {
+            get => GetJson(nameof(UserReports), new Dictionary<ReportEventArgs.ReportType, List<MapPin>>());
+            set => SetJson(nameof(UserReports), value);
         }
 
         public string ServerAddress

@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using GenshinCompanion.Core.Helpers;
 using GenshinCompanion.Core.Model.Data;
+using GenshinCompanion.Core.Services;
 using GenshinCompanion.Resources;
 
 namespace GenshinCompanion.Core.Model.Settings
@@ -32,6 +33,13 @@ namespace GenshinCompanion.Core.Model.Settings
         /// <summary>The map filter: the chosen value index of each filter entry, keyed by the entry's key; a missing entry has its default.</summary>
         Dictionary<string, int> MapFilter { get; set; }
         DataPrivacySettings DataPrivacySettings { get; set; }
+        /// <summary>Whether the user's map reports are sent to the server.</summary>
+        bool UserSync { get; set; }
+        /// <summary>The names of the install's local user, shown with the reports the user sends.</summary>
+        string UserForename { get; set; }
+        string UserSurname { get; set; }
+        /// <summary>The places the user reported, by kind of report, oldest first.</summary>
+        Dictionary<ReportEventArgs.ReportType, List<MapPin>> UserReports { get; set; }
         /// <summary>The address of the app's web server.</summary>
         string ServerAddress { get; set; }
     }
