@@ -19,8 +19,7 @@ namespace Plugin.InAppBilling
             Name = product.Name,
             Description = product.Description,
             LocalizedPrice = product.LocalizedPrice,
-            MicrosPrice = product.MicrosPrice,
-            CurrencyCode = product.CurrencyCode
+            MicrosPrice = product.MicrosPrice
         };
 
         private static IReadOnlyList<(ItemType, InAppBillingProduct)> Load()
@@ -35,8 +34,7 @@ namespace Plugin.InAppBilling
                     Name = p.GetProperty("name").GetString(),
                     Description = p.GetProperty("description").GetString(),
                     LocalizedPrice = p.GetProperty("localizedPrice").GetString(),
-                    MicrosPrice = p.GetProperty("microsPrice").GetInt64(),
-                    CurrencyCode = p.GetProperty("currencyCode").GetString()
+                    MicrosPrice = p.GetProperty("microsPrice").GetInt64()
                 }))
                 .ToList();
         }

@@ -105,10 +105,7 @@ namespace Plugin.InAppBilling
                     ProductId = productId,
                     PurchaseToken = token,
                     State = PurchaseState.Purchased,
-                    TransactionDateUtc = DateTime.UtcNow,
                     IsAcknowledged = false,
-                    AutoRenewing = itemType == ItemType.Subscription,
-                    ConsumptionState = ConsumptionState.NoYetConsumed,
                     OriginalJson = json,
                     // The store signs what it sends; the stand-in has no store key, so this is a digest of the data.
                     Signature = Convert.ToBase64String(SHA256.HashData(Encoding.UTF8.GetBytes(json)))

@@ -8,8 +8,6 @@ namespace Plugin.InAppBilling
 
     public enum PurchaseState { Unknown, Purchased, Canceled, Pending, Failed, Restored, Deferred }
 
-    public enum ConsumptionState { NoYetConsumed, Consumed }
-
     public enum PurchaseError
     {
         BillingUnavailable,
@@ -39,8 +37,6 @@ namespace Plugin.InAppBilling
         public string LocalizedPrice { get; set; }
 
         public long MicrosPrice { get; set; }
-
-        public string CurrencyCode { get; set; }
     }
 
     public class InAppBillingPurchase
@@ -53,13 +49,7 @@ namespace Plugin.InAppBilling
 
         public PurchaseState State { get; set; }
 
-        public DateTime TransactionDateUtc { get; set; }
-
         public bool IsAcknowledged { get; set; }
-
-        public bool AutoRenewing { get; set; }
-
-        public ConsumptionState ConsumptionState { get; set; }
 
         public string OriginalJson { get; set; }
 

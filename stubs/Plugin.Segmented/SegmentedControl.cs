@@ -1,5 +1,4 @@
 // Stands in for Plugin.Segmented's SegmentedControl: a row of text segments, one of them selected.
-using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
@@ -7,11 +6,6 @@ using Xamarin.Forms;
 
 namespace Plugin.Segmented.Control
 {
-    public class SegmentSelectEventArgs : EventArgs
-    {
-        public int NewValue { get; set; }
-    }
-
     /// <summary>One segment of a SegmentedControl.</summary>
     public class SegmentedControlOption : View
     {
@@ -36,9 +30,6 @@ namespace Plugin.Segmented.Control
         public static readonly BindableProperty SelectedTextColorProperty =
             BindableProperty.Create(nameof(SelectedTextColor), typeof(Color), typeof(SegmentedControl), Color.White);
 
-        public static readonly BindableProperty DisabledColorProperty =
-            BindableProperty.Create(nameof(DisabledColor), typeof(Color), typeof(SegmentedControl), Color.Gray);
-
         public static readonly BindableProperty FontSizeProperty =
             BindableProperty.Create(nameof(FontSize), typeof(double), typeof(SegmentedControl), -1d);
 
@@ -51,10 +42,7 @@ namespace Plugin.Segmented.Control
                 defaultValueCreator: b => new List<SegmentedControlOption>());
 
         public static readonly BindableProperty SelectedSegmentProperty =
-            BindableProperty.Create(nameof(SelectedSegment), typeof(int), typeof(SegmentedControl), 0, BindingMode.TwoWay,
-                propertyChanged: (b, o, n) => ((SegmentedControl)b).OnSegmentSelected?.Invoke(b, new SegmentSelectEventArgs { NewValue = (int)n }));
-
-        public event EventHandler<SegmentSelectEventArgs> OnSegmentSelected;
+            BindableProperty.Create(nameof(SelectedSegment), typeof(int), typeof(SegmentedControl), 0, BindingMode.TwoWay);
 
         public Color TintColor
         {
@@ -72,12 +60,6 @@ namespace Plugin.Segmented.Control
         {
             get => (Color)GetValue(SelectedTextColorProperty);
             set => SetValue(SelectedTextColorProperty, value);
-        }
-
-        public Color DisabledColor
-        {
-            get => (Color)GetValue(DisabledColorProperty);
-            set => SetValue(DisabledColorProperty, value);
         }
 
         // The converter lets XAML (and styles) write named sizes such as "Small".

@@ -5,17 +5,15 @@ using Xamarin.Essentials.StandIn;
 
 namespace Xamarin.Essentials
 {
-    public enum BrowserLaunchMode { SystemPreferred, External }
-
     public static class Browser
     {
-        public static Task OpenAsync(string uri, BrowserLaunchMode launchMode = BrowserLaunchMode.SystemPreferred)
+        public static Task OpenAsync(string uri)
         {
             if (string.IsNullOrWhiteSpace(uri)) throw new ArgumentNullException(nameof(uri));
-            return OpenAsync(new Uri(uri), launchMode);
+            return OpenAsync(new Uri(uri));
         }
 
-        public static Task OpenAsync(Uri uri, BrowserLaunchMode launchMode = BrowserLaunchMode.SystemPreferred)
+        public static Task OpenAsync(Uri uri)
         {
             if (uri == null) throw new ArgumentNullException(nameof(uri));
             DeviceState.Hand("browser", uri.AbsoluteUri);
@@ -25,18 +23,6 @@ namespace Xamarin.Essentials
 
     public static class Launcher
     {
-        public static Task<bool> CanOpenAsync(string uri)
-        {
-            if (string.IsNullOrWhiteSpace(uri)) throw new ArgumentNullException(nameof(uri));
-            return Task.FromResult(Uri.TryCreate(uri, UriKind.Absolute, out _));
-        }
-
-        public static Task OpenAsync(string uri)
-        {
-            if (string.IsNullOrWhiteSpace(uri)) throw new ArgumentNullException(nameof(uri));
-            return OpenAsync(new Uri(uri));
-        }
-
         public static Task OpenAsync(Uri uri)
         {
             if (uri == null) throw new ArgumentNullException(nameof(uri));

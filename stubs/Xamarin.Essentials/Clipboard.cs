@@ -9,14 +9,6 @@ namespace Xamarin.Essentials
         private static readonly object Gate = new object();
         private static string _text;
 
-        public static bool HasText
-        {
-            get
-            {
-                lock (Gate) return !string.IsNullOrEmpty(_text);
-            }
-        }
-
         public static Task SetTextAsync(string text)
         {
             lock (Gate) _text = text;

@@ -34,10 +34,6 @@ namespace Xamarin.Essentials.StandIn
 
         public static string VersionString { get; set; } = "1.0.0";
 
-        public static string BuildString { get; set; } = "1";
-
-        public static string AppName { get; set; } = "App";
-
         public static string PackageName { get; set; } = "app.standin";
 
         /// <summary>Runs an action on the host's main thread. Unset: work runs inline.</summary>

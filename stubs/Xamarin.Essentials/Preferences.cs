@@ -14,25 +14,11 @@ namespace Xamarin.Essentials
         private static readonly object Gate = new object();
         private static JsonObject _values;
 
-        public static bool ContainsKey(string key)
-        {
-            lock (Gate) return Load().ContainsKey(key);
-        }
-
-        public static void Remove(string key)
+        private static void Remove(string key)
         {
             lock (Gate)
             {
                 if (Load().Remove(key)) Save();
-            }
-        }
-
-        public static void Clear()
-        {
-            lock (Gate)
-            {
-                Load().Clear();
-                Save();
             }
         }
 
@@ -41,10 +27,6 @@ namespace Xamarin.Essentials
         public static bool Get(string key, bool defaultValue) => Read(key, defaultValue, n => n.GetValue<bool>());
 
         public static int Get(string key, int defaultValue) => Read(key, defaultValue, n => n.GetValue<int>());
-
-        public static long Get(string key, long defaultValue) => Read(key, defaultValue, n => n.GetValue<long>());
-
-        public static double Get(string key, double defaultValue) => Read(key, defaultValue, n => n.GetValue<double>());
 
         public static DateTime Get(string key, DateTime defaultValue) =>
             Read(key, defaultValue, n => DateTime.ParseExact(n.GetValue<string>(), "o", CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind));
@@ -61,10 +43,6 @@ namespace Xamarin.Essentials
         public static void Set(string key, bool value) => Write(key, value);
 
         public static void Set(string key, int value) => Write(key, value);
-
-        public static void Set(string key, long value) => Write(key, value);
-
-        public static void Set(string key, double value) => Write(key, value);
 
         public static void Set(string key, DateTime value) => Write(key, value.ToString("o", CultureInfo.InvariantCulture));
 

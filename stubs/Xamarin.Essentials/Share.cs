@@ -7,21 +7,7 @@ namespace Xamarin.Essentials
 {
     public class ShareTextRequest
     {
-        public ShareTextRequest()
-        {
-        }
-
-        public ShareTextRequest(string text) => Text = text;
-
-        public ShareTextRequest(string text, string title)
-        {
-            Text = text;
-            Title = title;
-        }
-
         public string Title { get; set; }
-
-        public string Subject { get; set; }
 
         public string Text { get; set; }
 
@@ -30,8 +16,6 @@ namespace Xamarin.Essentials
 
     public static class Share
     {
-        public static Task RequestAsync(string text, string title) => RequestAsync(new ShareTextRequest(text, title));
-
         public static Task RequestAsync(ShareTextRequest request)
         {
             if (request == null) throw new ArgumentNullException(nameof(request));
