@@ -9,7 +9,6 @@ namespace MvvmCross.Commands
     {
         void RaiseCanExecuteChanged();
         void Execute();
-        bool CanExecute();
     }
 
     public interface IMvxAsyncCommand : IMvxCommand
@@ -36,7 +35,6 @@ namespace MvvmCross.Commands
         }
 
         public bool CanExecute(object parameter) => _canExecute?.Invoke() ?? true;
-        public bool CanExecute() => CanExecute(null);
         public void Execute(object parameter) { if (CanExecute(parameter)) _execute(); }
         public void Execute() => Execute(null);
     }
@@ -53,7 +51,6 @@ namespace MvvmCross.Commands
         }
 
         public bool CanExecute(object parameter) => _canExecute?.Invoke(Cast(parameter)) ?? true;
-        public bool CanExecute() => CanExecute(null);
         public void Execute(object parameter) { if (CanExecute(parameter)) _execute(Cast(parameter)); }
         public void Execute() => Execute(null);
 
@@ -83,7 +80,6 @@ namespace MvvmCross.Commands
 
         public bool CanExecute(object parameter)
             => (_allowConcurrentExecutions || _running == 0) && (_canExecute?.Invoke(parameter) ?? true);
-        public bool CanExecute() => CanExecute(null);
         public async void Execute(object parameter) => await ExecuteAsync(parameter);
         public void Execute() => Execute(null);
 

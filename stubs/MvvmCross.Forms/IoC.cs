@@ -1,5 +1,5 @@
-// Stand-in for MvvmCross's IoC container (Mvx.IoCProvider): singletons, lazy singletons,
-// types and constructor injection.
+// Stand-in for MvvmCross's IoC container (Mvx.IoCProvider): singletons, lazy singletons and
+// constructor injection.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -21,12 +21,9 @@ namespace MvvmCross.IoC
     {
         void RegisterSingleton<TInterface>(TInterface instance) where TInterface : class;
         void RegisterSingleton<TInterface>(Func<TInterface> constructor) where TInterface : class;
-        void RegisterType<TInterface, TType>() where TInterface : class where TType : class, TInterface;
         void LazyConstructAndRegisterSingleton<TInterface, TType>() where TInterface : class where TType : class, TInterface;
-        bool CanResolve<T>() where T : class;
         T Resolve<T>() where T : class;
         object Resolve(Type type);
-        T IoCConstruct<T>() where T : class;
         object IoCConstruct(Type type);
     }
 
@@ -44,16 +41,8 @@ namespace MvvmCross.IoC
             Register(typeof(TInterface), () => lazy.Value);
         }
 
-        public void RegisterType<TInterface, TType>() where TInterface : class where TType : class, TInterface
-            => Register(typeof(TInterface), () => IoCConstruct(typeof(TType)));
-
         public void LazyConstructAndRegisterSingleton<TInterface, TType>() where TInterface : class where TType : class, TInterface
             => RegisterSingleton<TInterface>(() => (TInterface)IoCConstruct(typeof(TType)));
-
-        public bool CanResolve<T>() where T : class
-        {
-            lock (_lock) return _factories.ContainsKey(typeof(T));
-        }
 
         public T Resolve<T>() where T : class => (T)Resolve(typeof(T));
 
@@ -67,8 +56,6 @@ namespace MvvmCross.IoC
             }
             return factory();
         }
-
-        public T IoCConstruct<T>() where T : class => (T)IoCConstruct(typeof(T));
 
         /// <summary>
         /// Builds the type through its public constructor with the most parameters, resolving each

@@ -1,10 +1,9 @@
 // Stand-in for MvvmCross.Plugin.Messenger: typed publish/subscribe with weak or strong
-// subscriptions and main-thread delivery.
+// subscriptions.
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using Xamarin.Forms;
 
 namespace MvvmCross.Plugin.Messenger
 {
@@ -47,7 +46,6 @@ namespace MvvmCross.Plugin.Messenger
     public interface IMvxMessenger
     {
         MvxSubscriptionToken Subscribe<TMessage>(Action<TMessage> deliveryAction, MvxReference reference = MvxReference.Weak, string tag = null) where TMessage : MvxMessage;
-        MvxSubscriptionToken SubscribeOnMainThread<TMessage>(Action<TMessage> deliveryAction, MvxReference reference = MvxReference.Weak, string tag = null) where TMessage : MvxMessage;
         void Unsubscribe<TMessage>(MvxSubscriptionToken subscriptionToken) where TMessage : MvxMessage;
         /// <summary>Delivers the message to every live subscriber of its type; the task ends once delivered.</summary>
         Task Publish<TMessage>(TMessage message) where TMessage : MvxMessage;
@@ -61,7 +59,6 @@ namespace MvvmCross.Plugin.Messenger
             public Type MessageType;
             public object Strong;
             public WeakReference<object> Weak;
-            public bool OnMainThread;
 
             public Action<MvxMessage> Target
             {
@@ -77,10 +74,7 @@ namespace MvvmCross.Plugin.Messenger
         private readonly List<Subscription> _subscriptions = new List<Subscription>();
 
         public MvxSubscriptionToken Subscribe<TMessage>(Action<TMessage> deliveryAction, MvxReference reference = MvxReference.Weak, string tag = null) where TMessage : MvxMessage
-            => Add(deliveryAction, reference, false);
-
-        public MvxSubscriptionToken SubscribeOnMainThread<TMessage>(Action<TMessage> deliveryAction, MvxReference reference = MvxReference.Weak, string tag = null) where TMessage : MvxMessage
-            => Add(deliveryAction, reference, true);
+            => Add(deliveryAction, reference);
 
         public void Unsubscribe<TMessage>(MvxSubscriptionToken subscriptionToken) where TMessage : MvxMessage
             => Remove(subscriptionToken.Id);
@@ -97,20 +91,18 @@ namespace MvvmCross.Plugin.Messenger
             {
                 var action = subscription.Target;
                 if (action == null) continue;
-                if (subscription.OnMainThread) Device.BeginInvokeOnMainThread(() => action(message));
-                else action(message);
+                action(message);
             }
             return Task.CompletedTask;
         }
 
-        private MvxSubscriptionToken Add<TMessage>(Action<TMessage> deliveryAction, MvxReference reference, bool onMainThread) where TMessage : MvxMessage
+        private MvxSubscriptionToken Add<TMessage>(Action<TMessage> deliveryAction, MvxReference reference) where TMessage : MvxMessage
         {
             Action<MvxMessage> action = m => deliveryAction((TMessage)m);
             var subscription = new Subscription
             {
                 Id = Guid.NewGuid(),
                 MessageType = typeof(TMessage),
-                OnMainThread = onMainThread,
                 Strong = reference == MvxReference.Strong ? action : null,
                 Weak = new WeakReference<object>(action)
             };

@@ -101,7 +101,6 @@ namespace MvvmCross.Forms.Presenters
                     else App.MainPage = shown;
                     break;
             }
-            viewModel.ViewCreated();
         }
 
         /// <summary>Closes the page showing the view model: a modal, the top of a navigation stack or a tab.</summary>
@@ -122,7 +121,6 @@ namespace MvvmCross.Forms.Presenters
                 tabs.Children.Remove(tab);
             }
             else return false;
-            viewModel.ViewDestroy();
             return true;
         }
 

@@ -15,8 +15,6 @@ namespace MvvmCross.ViewModels
         public void RaisePropertyChanged([CallerMemberName] string propertyName = null)
             => PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
 
-        public void RaiseAllPropertiesChanged() => RaisePropertyChanged(string.Empty);
-
         protected bool SetProperty<T>(ref T storage, T value, [CallerMemberName] string propertyName = null)
         {
             if (EqualityComparer<T>.Default.Equals(storage, value)) return false;
@@ -30,12 +28,9 @@ namespace MvvmCross.ViewModels
     {
         void Prepare();
         Task Initialize();
-        void ViewCreated();
         void ViewAppearing();
         void ViewAppeared();
         void ViewDisappearing();
-        void ViewDisappeared();
-        void ViewDestroy(bool viewFinishing = true);
     }
 
     public interface IMvxViewModel<in TParameter> : IMvxViewModel
@@ -47,12 +42,9 @@ namespace MvvmCross.ViewModels
     {
         public virtual void Prepare() { }
         public virtual Task Initialize() => Task.CompletedTask;
-        public virtual void ViewCreated() { }
         public virtual void ViewAppearing() { }
         public virtual void ViewAppeared() { }
         public virtual void ViewDisappearing() { }
-        public virtual void ViewDisappeared() { }
-        public virtual void ViewDestroy(bool viewFinishing = true) { }
     }
 
     public abstract class MvxViewModel<TParameter> : MvxViewModel, IMvxViewModel<TParameter>

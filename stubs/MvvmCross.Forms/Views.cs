@@ -34,7 +34,6 @@ namespace MvvmCross.Forms.Views
         public static void Disappearing(IMvxViewModel viewModel)
         {
             viewModel?.ViewDisappearing();
-            viewModel?.ViewDisappeared();
         }
     }
 
