@@ -54,12 +54,19 @@ namespace GenshinCompanion.Core.Controls
             if (ItemsSource == null || ItemTemplate == null) return;
             foreach (var item in ItemsSource)
             {
-                var template = ItemTemplate is DataTemplateSelector selector ? selector.SelectTemplate(item, this) : ItemTemplate;
-                var view = (View)template.CreateContent();
-                view.BindingContext = item;
+                var view = CreateItemView(ItemTemplate, item, this);
                 if (ItemTappedCommand != null) view.GestureRecognizers.Add(new TapGestureRecognizer { Command = ItemTappedCommand, CommandParameter = item });
                 Children.Add(view);
             }
+        }
+
+        /// <summary>The view of one item: made from the template, or from the one its selector picks for the item.</summary>
+        internal static View CreateItemView(DataTemplate itemTemplate, object item, BindableObject container)
+        {
+            var template = itemTemplate is DataTemplateSelector selector ? selector.SelectTemplate(item, container) : itemTemplate;
+            var view = (View)template.CreateContent();
+            view.BindingContext = item;
+            return view;
         }
     }
 }

@@ -30,13 +30,7 @@ namespace GenshinCompanion.Core.Controls
         {
             Children.Clear();
             if (ItemsSource == null || ItemTemplate == null) return;
-            foreach (var item in ItemsSource)
-            {
-                var template = ItemTemplate is DataTemplateSelector selector ? selector.SelectTemplate(item, this) : ItemTemplate;
-                var view = (View)template.CreateContent();
-                view.BindingContext = item;
-                Children.Add(view);
-            }
+            foreach (var item in ItemsSource) Children.Add(ItemsStack.CreateItemView(ItemTemplate, item, this));
         }
     }
 }
