@@ -324,6 +324,8 @@ namespace Host
                     foreach (var tap in view.GestureRecognizers.OfType<TapGestureRecognizer>().ToList()) tap.SendTapped(view);
                     break;
                 case VisualElement element when !element.IsEnabled: throw new InvalidOperationException("that element is disabled");
+                // A touch on a view without a gesture of its own reaches the tappable view around it.
+                case View view when view.Parent is View parent: Tap(parent); break;
                 default: throw new ArgumentException("that element can't be tapped");
             }
         }
