@@ -29,6 +29,8 @@ namespace GenshinCompanion.Core.ViewModels
             new MenuEntry("MapPage_Title", typeof(MapViewModel)),
             new MenuEntry("CollectableRootPage_Title", typeof(CollectableRootViewModel)),
             new MenuEntry("CollectableMoreTabPage_Title", typeof(CollectableMoreTabViewModel)),
+            new MenuEntry("EnemyRootPage_Title", typeof(EnemyViewModel)),
+            new MenuEntry("TipsAndTricksPage_Title", typeof(TipsAndTricksViewModel)),
             new MenuEntry("StatisticPage_Title", typeof(StatisticViewModel)),
             new MenuEntry("SpeedrunPage_Title", typeof(SpeedrunViewModel)),
             new MenuEntry("MapDownloadPage_Title", typeof(MapDownloadViewModel)),

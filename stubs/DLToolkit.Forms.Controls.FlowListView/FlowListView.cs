@@ -111,26 +111,33 @@ namespace DLToolkit.Forms.Controls
 
         private void OnFlowItemsCollectionChanged(object sender, NotifyCollectionChangedEventArgs e) => RebuildRows();
 
-        /// <summary>Groups the items into rows of the current column count and hands them to the ListView.</summary>
+        /// <summary>
+        /// Groups the items into rows of the current column count and hands them to the ListView; with grouping
+        /// enabled each item of FlowItemsSource is a group, whose rows keep the group's Key for its header.
+        /// </summary>
         private void RebuildRows()
         {
             _columnCount = ComputeColumnCount();
+            var source = FlowItemsSource?.Cast<object>().ToList() ?? new List<object>();
+            ItemsSource = IsGroupingEnabled
+                ? source.Select(g => new FlowGroup(Rows((IEnumerable)g)) { Key = g.GetType().GetProperty("Key")?.GetValue(g) }).ToList()
+                : (IEnumerable)Rows(source);
+        }
+
+        private List<List<object>> Rows(IEnumerable items)
+        {
             var rows = new List<List<object>>();
-            var source = FlowItemsSource;
-            if (source != null)
+            List<object> row = null;
+            foreach (var item in items.Cast<object>().ToList())
             {
-                List<object> row = null;
-                foreach (var item in source.Cast<object>().ToList())
+                if (row == null || row.Count == _columnCount)
                 {
-                    if (row == null || row.Count == _columnCount)
-                    {
-                        row = new List<object>(_columnCount);
-                        rows.Add(row);
-                    }
-                    row.Add(item);
+                    row = new List<object>(_columnCount);
+                    rows.Add(row);
                 }
+                row.Add(item);
             }
-            ItemsSource = rows;
+            return rows;
         }
 
         /// <summary>Creates the view of one column for the item, honouring a template selector.</summary>
@@ -147,6 +154,16 @@ namespace DLToolkit.Forms.Controls
             view.BindingContext = item;
             return view;
         }
+    }
+
+    /// <summary>The rows of one group; the group header is bound to it.</summary>
+    public class FlowGroup : List<List<object>>
+    {
+        public FlowGroup(IEnumerable<List<object>> rows) : base(rows)
+        {
+        }
+
+        public object Key { get; set; }
     }
 
     /// <summary>One row of a FlowListView: a grid with a column per slot, each holding an item's view.</summary>

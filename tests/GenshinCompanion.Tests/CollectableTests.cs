@@ -19,9 +19,12 @@ namespace GenshinCompanion.Tests
         private static TestApp Start()
         {
             var app = new TestApp(_ => TestApp.Resolve<IAppSettings>().AndroidNavigationTutorialShown = true);
-            TestApp.Resolve<IMapDataService>().Import(new[] { "overworld", "underground" }.Select(o => JsonConvert.DeserializeObject<MapData>(app.Get("api/mapdata/" + o))).ToList());
+            Import(app);
             return app;
         }
+
+        private static void Import(TestApp app)
+            => TestApp.Resolve<IMapDataService>().Import(new[] { "overworld", "underground" }.Select(o => JsonConvert.DeserializeObject<MapData>(app.Get("api/mapdata/" + o))).ToList());
 
         /// <summary>Opens the menu and taps its entry.</summary>
         private static string Menu(TestApp app, string entry)
@@ -98,34 +101,34 @@ namespace GenshinCompanion.Tests
         }
 
         [Fact]
-        public void EnemyTemplateShowsWhatTheEnemyHasAndHidesTheRest()
+        public void EnemyPageListsTheEnemiesUnderTheirCategoryShowingWhatEachHas()
         {
-            using (var app = Start())
+            using (var app = new TestApp(_ => TestApp.Resolve<IAppSettings>().AndroidNavigationTutorialShown = true))
             {
-                Assert.True(Application.Current.Resources.TryGetValue("EnemyTemplate", out var template));
-                View view = null;
-                string Show(int id)
-                {
-                    view = (View)((DataTemplate)template).CreateContent();
-                    view.BindingContext = TestApp.Resolve<IEnemyDatabaseRepository>().GetAll().Single(e => e.Id == id);
-                    _ = Application.Current.MainPage.Navigation.PushModalAsync(new ContentPage { Content = view });
-                    app.Phone.Pump();
-                    return app.Screen.Render();
-                }
-                bool ImageShown() => view.LogicalChildren.Single().LogicalChildren.OfType<DatabaseImage>().Single().IsVisible;
+                Assert.DoesNotContain("[row]", Menu(app, "Enemies"));
+                Import(app);
+                var screen = Menu(app, "Enemies");
 
-                InOrder(Show(1), "Hilichurl|Health points:|480|Small and quick to anger.|Locations:|Camps all over the overworld.|Drops:|Damaged Mask, Firm Arrowhead");
-                Assert.True(ImageShown());
+                InOrder(screen, "Hilichurls|Hilichurl|Health points:|480|Small and quick to anger.|Locations:|Camps all over the overworld.|Drops:|Damaged Mask, Firm Arrowhead|Slimes|Cryo Slime|Drops:|Slime Condensate|Geo Slime");
+                InOrder(screen, "Guardians|Ruin Guard|Health points:|3200|Locations:|Old ruins.");
+                Assert.Equal(3, Regex.Matches(screen, "Drops:").Count);
 
-                var screen = Show(2);
-                InOrder(screen, "Cryo Slime|Drops:|Slime Condensate");
-                Assert.DoesNotContain("Health points:", screen);
-                Assert.DoesNotContain("Locations:", screen);
-                Assert.False(ImageShown());
+                // Only the hilichurl has a picture of its own.
+                var rows = ((ITemplatedItemsView<Cell>)((ContentPage)app.Phone.VisiblePages().Last()).Content).TemplatedItems;
+                var images = Enumerable.Range(0, rows.Count).SelectMany(g => rows.GetGroup(g)).SelectMany(c => ((Grid)((ViewCell)c).View).Children)
+                    .Select(f => ((Grid)((Frame)f).Content).Children.OfType<DatabaseImage>().Single().IsVisible);
+                Assert.Equal(new[] { true, false, false, false }, images);
+            }
+        }
 
-                screen = Show(3);
-                InOrder(screen, "Ruin Guard|Health points:|3200|Locations:|Old ruins.");
-                Assert.DoesNotContain("Drops:", screen);
+        [Fact]
+        public void TipsPageListsTheTipsOfTheDownloadedMapData()
+        {
+            using (var app = new TestApp(_ => TestApp.Resolve<IAppSettings>().AndroidNavigationTutorialShown = true))
+            {
+                Assert.DoesNotContain("[row]", Menu(app, "Tips and tricks"));
+                Import(app);
+                InOrder(Menu(app, "Tips and tricks"), "Track your progress|Mark what you have found on the map: the statistics count it for the active mode.");
             }
         }
     }

@@ -1,3 +1,4 @@
+using GenshinCompanion.Core.Extensions;
 using SQLite;
 
 namespace GenshinCompanion.Core.Model.Data
@@ -11,6 +12,12 @@ namespace GenshinCompanion.Core.Model.Data
         [NotNull]
         public string NameKey { get; set; }
 
+        [Ignore]
+        public string Name => new TranslateExtension { Text = NameKey }.ProvideValue(null);
+
         public string DescriptionKey { get; set; }
+
+        [Ignore]
+        public string Description => new TranslateExtension { Text = DescriptionKey }.ProvideValue(null);
     }
 }
