@@ -44,11 +44,11 @@ namespace GenshinCompanion.Core.Controls
         public (double, double, double, double) TextTransform10 { get => _textTransforms[2]; set => SetTextTransform(2, value); }
         public (double, double, double, double) TextTransform11 { get => _textTransforms[3]; set => SetTextTransform(3, value); }
 
-        /// <summary>Fades the text to the opacity.</summary>
-        public Task<bool> FadeText(uint duration, double opacity) => _text.FadeTo(opacity, duration);
+        /// <summary>Pops the text: from the opacity and the transform set back to full opacity and the identity over the duration.</summary>
+        public Task<bool> FadeText(uint duration, double opacity) => Pop(_text, duration, opacity);
 
-        /// <summary>Fades the segment to the opacity.</summary>
-        public Task<bool> FadeSegment(uint duration, double opacity) => _segment.FadeTo(opacity, duration);
+        /// <summary>Pops the segment: from the opacity back to full opacity over the duration.</summary>
+        public Task<bool> FadeSegment(uint duration, double opacity) => Pop(_segment, duration, opacity);
 
         /// <summary>Slides the tab sideways from one offset to another.</summary>
         public Task<bool> AnimateX(double from, double to, uint duration)
@@ -57,13 +57,36 @@ namespace GenshinCompanion.Core.Controls
             return this.TranslateTo(to, TranslationY, duration);
         }
 
+        private Task<bool> Pop(View view, uint duration, double opacity)
+        {
+            var done = new TaskCompletionSource<bool>();
+            view.Opacity = opacity;
+            // The text's transform is read at each step, so one set after the call (as the map page does) is where it starts.
+            view.Animate(nameof(Pop), back =>
+            {
+                view.Opacity = opacity + (1 - opacity) * back;
+                if (view == _text) ShowTextTransform(back);
+            }, length: duration, finished: (back, cancelled) =>
+            {
+                if (view == _text) Array.Fill(_textTransforms, Identity);
+                done.SetResult(cancelled);
+            });
+            return done.Task;
+        }
+
         private void SetTextTransform(int corner, (double, double, double, double) transform)
         {
             _textTransforms[corner] = transform;
-            _text.TranslationX = _textTransforms.Average(t => t.Item1);
-            _text.TranslationY = _textTransforms.Average(t => t.Item2);
-            _text.ScaleX = _textTransforms.Average(t => t.Item3);
-            _text.ScaleY = _textTransforms.Average(t => t.Item4);
+            ShowTextTransform(0);
+        }
+
+        /// <summary>Shows the corners' mean transform, the part <paramref name="back"/> (0 to 1) of the way back to the identity.</summary>
+        private void ShowTextTransform(double back)
+        {
+            _text.TranslationX = _textTransforms.Average(t => t.Item1) * (1 - back);
+            _text.TranslationY = _textTransforms.Average(t => t.Item2) * (1 - back);
+            _text.ScaleX = 1 + (_textTransforms.Average(t => t.Item3) - 1) * (1 - back);
+            _text.ScaleY = 1 + (_textTransforms.Average(t => t.Item4) - 1) * (1 - back);
         }
     }
 }

@@ -39,12 +39,17 @@ namespace GenshinCompanion.Core.ViewModels
         public IReadOnlyList<string> MapInteractions { get; } = Names<MapInteraction>("MapInteraction_{0}_Name");
         public IReadOnlyList<string> MapLevelSelectors { get; } = Names<MapLevelSelector>("MapLevelSelector_{0}_Name");
 
-        /// <summary>The theme, applied (recolouring the app) and stored as soon as it is chosen.</summary>
+        /// <summary>The theme, applied (recolouring the app) and stored as soon as it is chosen; with no unlock held (the start-up check would reset it), only the default.</summary>
         public int SelectedAppTheme
         {
             get => (int)_appSettings.SelectedAppTheme;
             set
             {
+                if (value != (int)Theme.Default && !_appSettings.PurchasedUnlocks.Any())
+                {
+                    Refuse(nameof(SelectedAppTheme));
+                    return;
+                }
                 _themeService.ApplyTheme((Theme)value, true);
                 RaisePropertyChanged();
             }
@@ -64,9 +69,7 @@ namespace GenshinCompanion.Core.ViewModels
                 lockedModes.ExceptWith(_appSettings.PurchasedUnlocks.Where(u => u.StartsWith("mode")).Select(u => u.Split(new[] { ':' }, 2).Last()));
                 if (lockedModes.Contains(_modes[value].Id))
                 {
-                    // Put back once the picker's own change is done; at once, the two would keep undoing each other.
-                    Device.BeginInvokeOnMainThread(() => RaisePropertyChanged(nameof(ActiveMode)));
-                    _ = Application.Current.MainPage.DisplayAlert(AppResources.AlertDialog_Title_FunctionLocked, AppResources.AlertDialog_Message_FunctionLocked, AppResources.AlertDialog_Action_OK);
+                    Refuse(nameof(ActiveMode));
                     return;
                 }
                 _appSettings.ActiveMode = _modes[value].Id;
@@ -109,6 +112,14 @@ namespace GenshinCompanion.Core.ViewModels
         public IMvxAsyncCommand ShowDataPrivacySettingsCommand { get; }
         public IMvxAsyncCommand ShowUsedSoftwareCommand { get; }
         public IMvxAsyncCommand ShowInAppPurchasesCommand { get; }
+
+        /// <summary>Says the choice is locked and puts the picker back.</summary>
+        private void Refuse(string property)
+        {
+            // Put back once the picker's own change is done; at once, the two would keep undoing each other.
+            Device.BeginInvokeOnMainThread(() => RaisePropertyChanged(property));
+            _ = Application.Current.MainPage.DisplayAlert(AppResources.AlertDialog_Title_FunctionLocked, AppResources.AlertDialog_Message_FunctionLocked, AppResources.AlertDialog_Action_OK);
+        }
 
         private static IReadOnlyList<string> Names<TEnum>(string key) where TEnum : Enum
             => Enum.GetNames(typeof(TEnum)).Select(name => new TranslateExtension { Text = string.Format(key, name) }.ProvideValue(null)).ToList();

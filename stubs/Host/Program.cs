@@ -15,6 +15,7 @@ namespace Host
             {
                 if (args[i] == "--data") dataFolder = args[i + 1];
                 else if (args[i] == "--server") server = args[i + 1];
+                else if (args[i] == "--version") Xamarin.Essentials.StandIn.DeviceState.VersionString = args[i + 1];
             }
 
             // What the app hands the phone (clipboard, share sheet, browser, launcher) is shown as it happens.

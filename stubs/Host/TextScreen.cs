@@ -117,7 +117,8 @@ namespace Host
 
         private void Walk(Element element)
         {
-            if (element is VisualElement visual && !visual.IsVisible) return;
+            // An element at opacity 0 or shrunk to (near) nothing can't be seen on a phone either.
+            if (element is VisualElement visual && (!visual.IsVisible || visual.Opacity == 0 || Math.Abs(visual.Scale * visual.ScaleX) < 0.05 || Math.Abs(visual.Scale * visual.ScaleY) < 0.05)) return;
             switch (element)
             {
                 case Page page when page is ContentPage content:

@@ -83,7 +83,8 @@ namespace MvvmCross.Forms.Presenters
                     App.MainPage = shown;
                     break;
                 case MvxMasterDetailPagePresentationAttribute masterDetail:
-                    var root = FindRoot<FlyoutPage>() ?? throw new InvalidOperationException("No master-detail root is shown for " + page.GetType().Name);
+                    // The app's root, whatever modal is shown over it.
+                    var root = App.MainPage as FlyoutPage ?? throw new InvalidOperationException("No master-detail root is shown for " + page.GetType().Name);
                     if (masterDetail.Position == MasterDetailPosition.Master) root.Flyout = shown;
                     else root.Detail = shown;
                     root.IsPresented = false;

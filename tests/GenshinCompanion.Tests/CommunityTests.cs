@@ -29,13 +29,6 @@ namespace GenshinCompanion.Tests
 
         private static string Layers(TestApp app) => string.Join(",", Page(app).FindByName<FastLayerView>("LayeredView").ChildrenLayers.Select(l => l.Name));
 
-        private static void AssertTabFaded(SegmentTab tab)
-        {
-            Assert.Equal(0, tab.Children[0].Opacity);
-            Assert.Equal(0, tab.Children[1].Opacity);
-            Assert.Equal(0.01, tab.Children[1].ScaleX, 6);
-        }
-
         [Fact]
         public void CommunityTabShowsTheServersReportsAndTheFilterTabReturnsToTheFilteredEntries()
         {
@@ -55,7 +48,6 @@ namespace GenshinCompanion.Tests
                 Assert.DoesNotContain("Common Chest", screen);
                 Assert.Contains("Last updated by", screen);
                 Assert.Equal("Bo", page.ViewModel.LastUpdatedBy);
-                AssertTabFaded(communityTab);
                 Assert.Equal(0, filterTab.TranslationX);
                 Assert.Equal("CustomMapLayers,MapWidgets,CommunityData", Layers(app));
                 Assert.Contains("Reported by Bo", app.Do("map tap 30.1 22.7"));
@@ -65,7 +57,9 @@ namespace GenshinCompanion.Tests
                 Assert.Contains("* Common Chest at 21, 31.25", screen);
                 Assert.Contains("* Teleport Waypoint at 30, 22.75", screen);
                 Assert.DoesNotContain("Last updated by", screen);
-                AssertTabFaded(filterTab);
+                // Each tapped tab pops back: both stay on screen.
+                Assert.Contains("My map", screen);
+                Assert.Contains("Community", screen);
                 Assert.Equal(offset, communityTab.TranslationX);
                 Assert.Equal("CommunityData,CustomMapLayers,MapWidgets", Layers(app));
 

@@ -33,10 +33,11 @@ namespace GenshinCompanion.Tests
 
         private void OnHanded(string kind, string text) => _handed.Add(kind + ": " + text);
 
-        /// <summary>Starts the app and opens the information page from the menu.</summary>
+        /// <summary>Starts the app, answers the no-map-data alert and opens the information page from the menu.</summary>
         private static TestApp Start(Action<TestApp> beforeStart = null)
         {
             var app = new TestApp(a => { Settings.AndroidNavigationTutorialShown = true; beforeStart?.Invoke(a); });
+            app.Do("answer OK");
             app.Do("menu");
             app.Do("tap " + app.NumberOf("Information"));
             return app;
@@ -131,11 +132,17 @@ namespace GenshinCompanion.Tests
         }
 
         [Fact]
-        public void ThemeRecoloursAtOnceSurvivesARestartWhileUnlockedAndIsResetWithout()
+        public void ThemeIsRefusedWithoutAnUnlockRecoloursAtOnceSurvivesARestartWhileUnlockedAndIsResetWithout()
         {
-            using (var app = Start(_ => Settings.PurchasedUnlocks = new HashSet<string> { "theme" }))
+            using (var app = Start())
             {
                 OpenSettings(app);
+                app.Do("pick " + app.NumberOf("Default, Dark, Light") + " Dark");
+                Assert.Contains("[picker : Default |", app.Do("answer OK"));
+                Assert.Equal(Theme.Default, Settings.SelectedAppTheme);
+                Assert.Equal(Color.FromHex("#ECE5D8"), Application.Current.Resources["DefaultTextColor"]);
+
+                Settings.PurchasedUnlocks = new HashSet<string> { "theme" };
                 app.Do("pick " + app.NumberOf("Default, Dark, Light") + " Dark");
                 Assert.Equal(Color.FromHex("#E0E0E0"), Application.Current.Resources["DefaultTextColor"]);
 

@@ -31,7 +31,9 @@ namespace GenshinCompanion.Tests
 
                 app.Restart();
                 Assert.IsType<AndroidNavigationTutorialPage>(Application.Current.MainPage.Navigation.ModalStack.Last());
-                app.Do("tap " + app.NumberOf("[OK]"));
+                // The no-map-data alert answered first still leads to the map download, under the tutorial.
+                app.Do("answer OK");
+                Assert.Contains("== Map download ==", app.Do("tap " + app.NumberOf("[OK]")));
                 Assert.Empty(Application.Current.MainPage.Navigation.ModalStack);
 
                 app.Restart();
