@@ -8,8 +8,8 @@ using Xamarin.Forms;
 
 namespace DLToolkit.Forms.Controls
 {
-    /// <summary>How the items of a row that is not full share the row's width.</summary>
-    public enum FlowColumnExpand { None, First, Last, Proportional, ProportionalFirst, ProportionalLast }
+    /// <summary>How the items of a row that is not full share the row's width: the app uses None (each keeps its column).</summary>
+    public enum FlowColumnExpand { None }
 
     public class FlowListView : ListView
     {
@@ -140,17 +140,10 @@ namespace DLToolkit.Forms.Controls
             return rows;
         }
 
-        /// <summary>Creates the view of one column for the item, honouring a template selector.</summary>
+        /// <summary>Creates the view of one column for the item.</summary>
         internal View CreateColumnView(object item)
         {
-            var template = FlowColumnTemplate;
-            if (template == null) return new Label { Text = item?.ToString() };
-            if (template is DataTemplateSelector selector) template = selector.SelectTemplate(item, this);
-
-            var content = template.CreateContent();
-            var view = content as View ?? (content as ViewCell)?.View;
-            if (view == null)
-                throw new InvalidOperationException("FlowColumnTemplate must create a View or a ViewCell.");
+            var view = (View)FlowColumnTemplate.CreateContent();
             view.BindingContext = item;
             return view;
         }
@@ -181,50 +174,18 @@ namespace DLToolkit.Forms.Controls
             base.OnBindingContextChanged();
             var items = BindingContext as IList<object> ?? new List<object>();
             var columns = Math.Max(1, _owner.ColumnCount);
-            var spans = Spans(items.Count, columns, _owner.FlowColumnExpand);
 
             var grid = new Grid { ColumnSpacing = 0, RowSpacing = 0, Padding = 0 };
-            for (var i = 0; i < spans.GridColumns; i++)
+            for (var i = 0; i < columns; i++)
                 grid.ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
 
-            var column = 0;
             for (var i = 0; i < items.Count; i++)
             {
                 var view = _owner.CreateColumnView(items[i]);
-                Grid.SetColumn(view, column);
-                Grid.SetColumnSpan(view, spans.Widths[i]);
+                Grid.SetColumn(view, i);
                 grid.Children.Add(view);
-                column += spans.Widths[i];
             }
             View = grid;
-        }
-
-        /// <summary>How many grid columns a row has and how many of them each item spans.</summary>
-        private static (int GridColumns, int[] Widths) Spans(int count, int columns, FlowColumnExpand expand)
-        {
-            var widths = Enumerable.Repeat(1, count).ToArray();
-            if (count == 0 || count >= columns) return (columns, widths);
-
-            var free = columns - count;
-            switch (expand)
-            {
-                case FlowColumnExpand.First:
-                    widths[0] += free;
-                    return (columns, widths);
-                case FlowColumnExpand.Last:
-                    widths[count - 1] += free;
-                    return (columns, widths);
-                case FlowColumnExpand.Proportional:
-                    return (count, widths);
-                case FlowColumnExpand.ProportionalFirst:
-                case FlowColumnExpand.ProportionalLast:
-                    var each = columns / count;
-                    for (var i = 0; i < count; i++) widths[i] = each;
-                    widths[expand == FlowColumnExpand.ProportionalFirst ? 0 : count - 1] += columns - each * count;
-                    return (columns, widths);
-                default:
-                    return (columns, widths);
-            }
         }
     }
 }
