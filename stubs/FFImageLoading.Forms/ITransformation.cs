@@ -1,8 +1,7 @@
-// Stands in for FFImageLoading's ITransformation: a transformation applied to a loaded image, named by its key.
+// Stands in for FFImageLoading's ITransformation: a transformation applied to a loaded image.
 namespace FFImageLoading.Work
 {
     public interface ITransformation
     {
-        string Key { get; }
     }
 }

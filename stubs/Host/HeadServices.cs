@@ -14,20 +14,12 @@ using Xamarin.Forms;
 
 namespace Host
 {
+    /// <summary>The phone's safe area: no margins, and they never change.</summary>
     public sealed class DeviceInfoService : IDeviceInfoService
     {
-        private Thickness _margins;
+        public event EventHandler DeviceMarginsChanged { add { } remove { } }
 
-        public event EventHandler DeviceMarginsChanged;
-
-        public Thickness GetDeviceMargins() => _margins;
-
-        /// <summary>What the phone reports when its safe area changes, e.g. on rotation.</summary>
-        public void SetDeviceMargins(Thickness margins)
-        {
-            _margins = margins;
-            DeviceMarginsChanged?.Invoke(this, EventArgs.Empty);
-        }
+        public Thickness GetDeviceMargins() => default;
     }
 
     public sealed class CoreService : ICoreService

@@ -33,7 +33,7 @@ namespace Mapsui.UI.Forms
         }
 
         /// <summary>The map shown (served Mapsui core).</summary>
-        public Map Map { get; set; }
+        public Map Map { get; }
 
         public event EventHandler<TappedEventArgs> SingleTap;
         public event EventHandler<TappedEventArgs> DoubleTap;

@@ -1,8 +1,6 @@
 // Stands in for App Center Crashes (a tracking service): tracked errors are written to the log.
 using System;
-using System.Collections.Generic;
 using System.Diagnostics;
-using System.Linq;
 using System.Threading.Tasks;
 
 namespace Microsoft.AppCenter.Crashes
@@ -19,13 +17,10 @@ namespace Microsoft.AppCenter.Crashes
 
         public static Task<bool> IsEnabledAsync() => Task.FromResult(_enabled);
 
-        public static void TrackError(Exception exception, IDictionary<string, string> properties = null)
+        public static void TrackError(Exception exception)
         {
             if (!_enabled || exception == null) return;
-            var details = properties == null || properties.Count == 0
-                ? string.Empty
-                : " {" + string.Join(", ", properties.Select(p => p.Key + "=" + p.Value)) + "}";
-            Trace.WriteLine("Crashes: " + exception.GetType().FullName + ": " + exception.Message + details);
+            Trace.WriteLine("Crashes: " + exception.GetType().FullName + ": " + exception.Message);
         }
     }
 }

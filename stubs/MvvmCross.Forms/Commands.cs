@@ -7,13 +7,11 @@ namespace MvvmCross.Commands
 {
     public interface IMvxCommand : ICommand
     {
-        void RaiseCanExecuteChanged();
         void Execute();
     }
 
     public interface IMvxAsyncCommand : IMvxCommand
     {
-        Task ExecuteAsync(object parameter = null);
     }
 
     public abstract class MvxCommandBase
@@ -42,48 +40,38 @@ namespace MvvmCross.Commands
     public class MvxCommand<T> : MvxCommandBase, IMvxCommand
     {
         private readonly Action<T> _execute;
-        private readonly Func<T, bool> _canExecute;
 
-        public MvxCommand(Action<T> execute, Func<T, bool> canExecute = null)
+        public MvxCommand(Action<T> execute)
         {
             _execute = execute;
-            _canExecute = canExecute;
         }
 
-        public bool CanExecute(object parameter) => _canExecute?.Invoke(Cast(parameter)) ?? true;
-        public void Execute(object parameter) { if (CanExecute(parameter)) _execute(Cast(parameter)); }
+        public bool CanExecute(object parameter) => true;
+        public void Execute(object parameter) => _execute(Cast(parameter));
         public void Execute() => Execute(null);
 
         private static T Cast(object parameter) => parameter is T t ? t : default;
     }
 
-    /// <summary>
-    /// Runs its task on Execute; while the task runs the command can't execute again unless
-    /// concurrent executions are allowed.
-    /// </summary>
+    /// <summary>Runs its task on Execute; while the task runs the command can't execute again.</summary>
     public class MvxAsyncCommand : MvxCommandBase, IMvxAsyncCommand
     {
         private readonly Func<object, Task> _execute;
-        private readonly Func<object, bool> _canExecute;
-        private readonly bool _allowConcurrentExecutions;
         private int _running;
 
-        public MvxAsyncCommand(Func<Task> execute, Func<bool> canExecute = null, bool allowConcurrentExecutions = false)
-            : this(_ => execute(), canExecute == null ? null : new Func<object, bool>(_ => canExecute()), allowConcurrentExecutions) { }
+        public MvxAsyncCommand(Func<Task> execute)
+            : this(_ => execute()) { }
 
-        protected MvxAsyncCommand(Func<object, Task> execute, Func<object, bool> canExecute, bool allowConcurrentExecutions)
+        protected MvxAsyncCommand(Func<object, Task> execute)
         {
             _execute = execute;
-            _canExecute = canExecute;
-            _allowConcurrentExecutions = allowConcurrentExecutions;
         }
 
-        public bool CanExecute(object parameter)
-            => (_allowConcurrentExecutions || _running == 0) && (_canExecute?.Invoke(parameter) ?? true);
+        public bool CanExecute(object parameter) => _running == 0;
         public async void Execute(object parameter) => await ExecuteAsync(parameter);
         public void Execute() => Execute(null);
 
-        public async Task ExecuteAsync(object parameter = null)
+        private async Task ExecuteAsync(object parameter)
         {
             if (!CanExecute(parameter)) return;
             _running++;
@@ -102,8 +90,8 @@ namespace MvvmCross.Commands
 
     public class MvxAsyncCommand<T> : MvxAsyncCommand
     {
-        public MvxAsyncCommand(Func<T, Task> execute, Func<T, bool> canExecute = null, bool allowConcurrentExecutions = false)
-            : base(p => execute(Cast(p)), canExecute == null ? null : new Func<object, bool>(p => canExecute(Cast(p))), allowConcurrentExecutions) { }
+        public MvxAsyncCommand(Func<T, Task> execute)
+            : base(p => execute(Cast(p))) { }
 
         private static T Cast(object parameter) => parameter is T t ? t : default;
     }

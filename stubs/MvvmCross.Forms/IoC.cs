@@ -20,10 +20,8 @@ namespace MvvmCross.IoC
     public interface IMvxIoCProvider
     {
         void RegisterSingleton<TInterface>(TInterface instance) where TInterface : class;
-        void RegisterSingleton<TInterface>(Func<TInterface> constructor) where TInterface : class;
         void LazyConstructAndRegisterSingleton<TInterface, TType>() where TInterface : class where TType : class, TInterface;
         T Resolve<T>() where T : class;
-        object Resolve(Type type);
         object IoCConstruct(Type type);
     }
 

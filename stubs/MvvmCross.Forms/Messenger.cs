@@ -11,10 +11,8 @@ namespace MvvmCross.Plugin.Messenger
     {
         protected MvxMessage(object sender)
         {
-            Sender = sender ?? throw new ArgumentNullException(nameof(sender));
+            if (sender == null) throw new ArgumentNullException(nameof(sender));
         }
-
-        public object Sender { get; }
     }
 
     public enum MvxReference
@@ -45,7 +43,7 @@ namespace MvvmCross.Plugin.Messenger
 
     public interface IMvxMessenger
     {
-        MvxSubscriptionToken Subscribe<TMessage>(Action<TMessage> deliveryAction, MvxReference reference = MvxReference.Weak, string tag = null) where TMessage : MvxMessage;
+        MvxSubscriptionToken Subscribe<TMessage>(Action<TMessage> deliveryAction, MvxReference reference = MvxReference.Weak) where TMessage : MvxMessage;
         void Unsubscribe<TMessage>(MvxSubscriptionToken subscriptionToken) where TMessage : MvxMessage;
         /// <summary>Delivers the message to every live subscriber of its type; the task ends once delivered.</summary>
         Task Publish<TMessage>(TMessage message) where TMessage : MvxMessage;
@@ -73,7 +71,7 @@ namespace MvvmCross.Plugin.Messenger
         private readonly object _lock = new object();
         private readonly List<Subscription> _subscriptions = new List<Subscription>();
 
-        public MvxSubscriptionToken Subscribe<TMessage>(Action<TMessage> deliveryAction, MvxReference reference = MvxReference.Weak, string tag = null) where TMessage : MvxMessage
+        public MvxSubscriptionToken Subscribe<TMessage>(Action<TMessage> deliveryAction, MvxReference reference = MvxReference.Weak) where TMessage : MvxMessage
             => Add(deliveryAction, reference);
 
         public void Unsubscribe<TMessage>(MvxSubscriptionToken subscriptionToken) where TMessage : MvxMessage

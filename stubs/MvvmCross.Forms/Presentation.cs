@@ -21,7 +21,7 @@ namespace MvvmCross.Forms.Presenters.Attributes
 {
     public enum MasterDetailPosition { Root, Master, Detail }
 
-    public enum TabbedPosition { Root, Tab }
+    public enum TabbedPosition { Tab }
 
     public abstract class MvxPagePresentationAttribute : MvxBasePresentationAttribute
     {

@@ -70,10 +70,8 @@ namespace MvvmCross.Forms.Views
         public IMvxViewModel ViewModel
         {
             get => _viewModel;
-            set { MvxPageLifecycle.Set(this, ref _viewModel, value); OnViewModelSet(); }
+            set => MvxPageLifecycle.Set(this, ref _viewModel, value);
         }
-
-        protected virtual void OnViewModelSet() { }
 
         protected override void OnAppearing() { base.OnAppearing(); MvxPageLifecycle.Appearing(ViewModel); }
 
@@ -96,10 +94,8 @@ namespace MvvmCross.Forms.Views
         public IMvxViewModel ViewModel
         {
             get => _viewModel;
-            set { MvxPageLifecycle.Set(this, ref _viewModel, value); OnViewModelSet(); }
+            set => MvxPageLifecycle.Set(this, ref _viewModel, value);
         }
-
-        protected virtual void OnViewModelSet() { }
 
         protected override void OnAppearing() { base.OnAppearing(); MvxPageLifecycle.Appearing(ViewModel); }
 

@@ -16,8 +16,6 @@ namespace Plugin.InAppBilling
         internal static InAppBillingProduct Copy(this InAppBillingProduct product) => new InAppBillingProduct
         {
             ProductId = product.ProductId,
-            Name = product.Name,
-            Description = product.Description,
             LocalizedPrice = product.LocalizedPrice,
             MicrosPrice = product.MicrosPrice
         };
@@ -31,8 +29,6 @@ namespace Plugin.InAppBilling
                 .Select(p => (Enum.Parse<ItemType>(p.GetProperty("itemType").GetString()), new InAppBillingProduct
                 {
                     ProductId = p.GetProperty("productId").GetString(),
-                    Name = p.GetProperty("name").GetString(),
-                    Description = p.GetProperty("description").GetString(),
                     LocalizedPrice = p.GetProperty("localizedPrice").GetString(),
                     MicrosPrice = p.GetProperty("microsPrice").GetInt64()
                 }))

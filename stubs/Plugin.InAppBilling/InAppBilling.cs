@@ -12,13 +12,13 @@ namespace Plugin.InAppBilling
 {
     public interface IInAppBilling
     {
-        Task<bool> ConnectAsync(bool enablePendingPurchases = true);
+        Task<bool> ConnectAsync();
 
         Task DisconnectAsync();
 
         Task<IEnumerable<InAppBillingProduct>> GetProductInfoAsync(ItemType itemType, params string[] productIds);
 
-        Task<InAppBillingPurchase> PurchaseAsync(string productId, ItemType itemType, string obfuscatedAccountId = null, string obfuscatedProfileId = null);
+        Task<InAppBillingPurchase> PurchaseAsync(string productId, ItemType itemType);
 
         Task<IEnumerable<InAppBillingPurchase>> GetPurchasesAsync(ItemType itemType);
 
@@ -64,7 +64,7 @@ namespace Plugin.InAppBilling
     {
         private const string NoPaymentMessage = "No payment can be made on this device: no payment method is set up for this account.";
 
-        public Task<bool> ConnectAsync(bool enablePendingPurchases = true) => Task.FromResult(true);
+        public Task<bool> ConnectAsync() => Task.FromResult(true);
 
         public Task DisconnectAsync() => Task.CompletedTask;
 
@@ -78,7 +78,7 @@ namespace Plugin.InAppBilling
             return Task.FromResult(found);
         }
 
-        public Task<InAppBillingPurchase> PurchaseAsync(string productId, ItemType itemType, string obfuscatedAccountId = null, string obfuscatedProfileId = null)
+        public Task<InAppBillingPurchase> PurchaseAsync(string productId, ItemType itemType)
         {
             if (!Catalogue.Entries.Any(e => e.Type == itemType && e.Product.ProductId == productId))
                 throw new InAppBillingPurchaseException(PurchaseError.InvalidProduct, $"Cannot find product {productId} of type {itemType}.");

@@ -6,33 +6,18 @@ namespace Plugin.InAppBilling
 {
     public enum ItemType { InAppPurchase, InAppPurchaseConsumable, Subscription }
 
-    public enum PurchaseState { Unknown, Purchased, Canceled, Pending, Failed, Restored, Deferred }
+    public enum PurchaseState { Purchased, Pending }
 
     public enum PurchaseError
     {
-        BillingUnavailable,
-        DeveloperError,
-        ItemUnavailable,
-        GeneralError,
-        UserCancelled,
-        AppStoreUnavailable,
         PaymentNotAllowed,
-        PaymentInvalid,
         InvalidProduct,
-        ProductRequestFailed,
-        RestoreFailed,
-        ServiceUnavailable,
-        AlreadyOwned,
-        NotOwned
+        AlreadyOwned
     }
 
     public class InAppBillingProduct
     {
         public string ProductId { get; set; }
-
-        public string Name { get; set; }
-
-        public string Description { get; set; }
 
         public string LocalizedPrice { get; set; }
 
@@ -56,8 +41,6 @@ namespace Plugin.InAppBilling
         public string Signature { get; set; }
 
         internal InAppBillingPurchase Copy() => (InAppBillingPurchase)MemberwiseClone();
-
-        public override string ToString() => $"ProductId:{ProductId} | State:{State} | Id:{Id}";
     }
 
     public class InAppBillingPurchaseException : Exception

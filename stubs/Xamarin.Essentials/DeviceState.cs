@@ -34,7 +34,7 @@ namespace Xamarin.Essentials.StandIn
 
         public static string VersionString { get; set; } = "1.0.0";
 
-        public static string PackageName { get; set; } = "app.standin";
+        public static string PackageName { get; } = "app.standin";
 
         /// <summary>Runs an action on the host's main thread. Unset: work runs inline.</summary>
         public static Action<Action> MainThreadDispatcher { get; set; }
@@ -72,7 +72,7 @@ namespace Xamarin.Essentials.StandIn
                 _access = access;
                 _profiles = next;
             }
-            if (changed) Connectivity.RaiseChanged(access, next);
+            if (changed) Connectivity.RaiseChanged();
         }
 
         internal static void Hand(string kind, string text) => Handed?.Invoke(kind, text);

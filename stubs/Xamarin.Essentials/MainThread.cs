@@ -7,15 +7,6 @@ namespace Xamarin.Essentials
 {
     public static class MainThread
     {
-        public static bool IsMainThread
-        {
-            get
-            {
-                var hook = DeviceState.IsMainThread;
-                return hook == null || hook();
-            }
-        }
-
         public static void BeginInvokeOnMainThread(Action action)
         {
             if (action == null) throw new ArgumentNullException(nameof(action));
