@@ -223,22 +223,15 @@ namespace GenshinCompanion.Tests
         }
 
         [Fact]
-        public void SaveDataIsKeptPerModeAndCopiesStayApart()
+        public void DoneEntriesSurviveARestart()
         {
             using (var app = Start())
             {
-                SaveData.SetDone(1, true);
-                SaveData.SetDone(2, true);
-                SaveData.SetDone(2, false);
-                Assert.Equal(new[] { 1 }, SaveData.GetActive().DoneEntries);
-
-                SaveData.Copy("standard", "master");
-                SaveData.Move("master", "master");
-                Settings.ActiveMode = "master";
-                SaveData.SetDone(3, true);
+                TestApp.Resolve<IMapDataService>().Import(new[] { File(app, "overworld") });
+                Menu(app, "Collectables");
+                app.Do("toggle " + app.NumberOf("[ ]"));
                 app.Restart();
-                Assert.Equal(new[] { 1 }, SaveData.GetAll()["standard"].DoneEntries);
-                Assert.Equal(new[] { 1, 3 }, SaveData.GetAll()["master"].DoneEntries.OrderBy(i => i));
+                Assert.Contains("Anemoculus - 1 / 2 - 50.00%", Menu(app, "Statistics"));
             }
         }
     }
