@@ -90,7 +90,7 @@ namespace Host
         }
 
         /// <summary>
-        /// Runs the main thread's work until the app is idle (nothing queued, no request in
+        /// Runs the main thread's work until the app is idle (nothing queued, no continuation pending, no request in
         /// flight) or, with <paramref name="until"/>, until that holds.
         /// </summary>
         public void Pump(Func<bool> until = null, int timeoutMilliseconds = 20000)
@@ -104,7 +104,7 @@ namespace Host
                     quiet.Restart();
                     continue;
                 }
-                if (until != null ? until() : _http.InFlight == 0 && quiet.ElapsedMilliseconds >= 40) return;
+                if (until != null ? until() : _http.InFlight == 0 && ThreadPool.PendingWorkItemCount == 0 && quiet.ElapsedMilliseconds >= 40) return;
                 if (total.ElapsedMilliseconds > timeoutMilliseconds)
                 {
                     if (until != null) throw new TimeoutException("The app did not reach the awaited state");
