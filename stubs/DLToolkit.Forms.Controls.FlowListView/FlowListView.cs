@@ -30,8 +30,7 @@ namespace DLToolkit.Forms.Controls
                 propertyChanged: (b, o, n) => ((FlowListView)b).RebuildRows());
 
         public static readonly BindableProperty FlowColumnExpandProperty =
-            BindableProperty.Create(nameof(FlowColumnExpand), typeof(FlowColumnExpand), typeof(FlowListView), FlowColumnExpand.None,
-                propertyChanged: (b, o, n) => ((FlowListView)b).RebuildRows());
+            BindableProperty.Create(nameof(FlowColumnExpand), typeof(FlowColumnExpand), typeof(FlowListView), FlowColumnExpand.None);
 
         private int _columnCount;
 
