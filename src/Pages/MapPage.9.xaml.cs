@@ -86,8 +86,8 @@ namespace GenshinCompanion.Core.Pages
 
         private void ZIndexPermutation(bool filterVisible)
         {
-            // Both indices are read before either move, so every call below uses the layer order
-            // as it stood on entry.
+            // The indices are read on entry; the second move of each branch reads its layer's index
+            // again, since the first move shifts the layers.
             int widgetsInitialOrder = LayeredView.ChildrenLayers
                 .IndexOf(LayeredView.ChildrenLayers.FirstOrDefault(layer => layer.Name == "MapWidgets"));
 
@@ -99,12 +99,12 @@ namespace GenshinCompanion.Core.Pages
             if (filterVisible)
             {
                 LayeredView.SetMapLayerPosition(widgetsInitialOrder, customLayerInitialOrder);
-                LayeredView.SetMapLayerPosition(customLayerInitialOrder, -1);
+                LayeredView.SetMapLayerPosition(LayeredView.ChildrenLayers.FindIndex(layer => layer.Name == "CustomMapLayers"), -1);
             }
             else
             {
                 LayeredView.SetMapLayerPosition(customLayerInitialOrder, -1);
-                LayeredView.SetMapLayerPosition(widgetsInitialOrder, 0);
+                LayeredView.SetMapLayerPosition(LayeredView.ChildrenLayers.FindIndex(layer => layer.Name == "MapWidgets"), 0);
             }
         }
 

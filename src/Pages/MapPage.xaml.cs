@@ -30,6 +30,7 @@ namespace GenshinCompanion.Core.Pages
         private MvxSubscriptionToken _subscriptionToken;
 
         private bool _cancelHideUserMarkerButton;
+        private int _hideUserMarkerButtonLoop;
 
         /// <summary>
         /// The lock is static and so is shared by every MapPage instance.
@@ -271,17 +272,20 @@ namespace GenshinCompanion.Core.Pages
             if (_changeBySlider)
                 return;
 
-            try
+            // The slider update is posted to the main thread because zoom changes may be
+            // raised off it; the flag is set there, around the update itself.
+            MainThread.BeginInvokeOnMainThread(() =>
             {
-                _changeByMap = true;
-                // The slider update is posted to the main thread because zoom changes may be
-                // raised off it.
-                MainThread.BeginInvokeOnMainThread(() => { ZoomSlider.Value = zoom; });
-            }
-            finally
-            {
-                _changeByMap = false;
-            }
+                try
+                {
+                    _changeByMap = true;
+                    ZoomSlider.Value = zoom;
+                }
+                finally
+                {
+                    _changeByMap = false;
+                }
+            });
         }
 
         private void OnMapSettingsSwitchChanged(object sender, ToggledEventArgs e)
@@ -318,20 +322,21 @@ namespace GenshinCompanion.Core.Pages
                 }
 
                 _cancelHideUserMarkerButton = false;
+                var loop = ++_hideUserMarkerButtonLoop;
 
                 // The buttons hide themselves after 20 × 250 ms = 5 s, unless a marker click or
-                // another hide sets the cancel flag first.
+                // another hide sets the cancel flag first, or a later show starts its own loop.
                 Task.Run(async () =>
                 {
                     for (var i = 0; i < 20; i++)
                     {
-                        if (_cancelHideUserMarkerButton)
+                        if (_cancelHideUserMarkerButton || loop != _hideUserMarkerButtonLoop)
                             break;
 
                         await Task.Delay(250);
                     }
 
-                    if (_cancelHideUserMarkerButton)
+                    if (_cancelHideUserMarkerButton || loop != _hideUserMarkerButtonLoop)
                         return;
 
                     HideUserMarkerPlacementButtons();

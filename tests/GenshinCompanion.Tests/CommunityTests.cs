@@ -41,7 +41,7 @@ namespace GenshinCompanion.Tests
                 var communityTab = page.FindByName<SegmentTab>("CommunityTab");
                 var offset = page.FindByName<BoxView>("CommunityHorizontalOffset").Width;
                 Assert.True(offset > 0 && communityTab.TranslationX == offset);
-                Assert.Equal("CommunityData,CustomMapLayers,MapWidgets", Layers(app));
+                Assert.Equal("CommunityData,MapWidgets,CustomMapLayers", Layers(app));
 
                 var screen = TapRow(app, "Community");
                 Assert.Contains("* Teleport Waypoint: Dormant at 30, 22.75", screen);
@@ -49,7 +49,7 @@ namespace GenshinCompanion.Tests
                 Assert.Contains("Last updated by", screen);
                 Assert.Equal("Bo", page.ViewModel.LastUpdatedBy);
                 Assert.Equal(0, filterTab.TranslationX);
-                Assert.Equal("CustomMapLayers,MapWidgets,CommunityData", Layers(app));
+                Assert.Equal("MapWidgets,CommunityData,CustomMapLayers", Layers(app));
                 Assert.Contains("Reported by Bo", app.Do("map tap 30.1 22.7"));
                 TapRow(app, "✕");
 
@@ -61,13 +61,13 @@ namespace GenshinCompanion.Tests
                 Assert.Contains("My map", screen);
                 Assert.Contains("Community", screen);
                 Assert.Equal(offset, communityTab.TranslationX);
-                Assert.Equal("CommunityData,CustomMapLayers,MapWidgets", Layers(app));
+                Assert.Equal("CommunityData,MapWidgets,CustomMapLayers", Layers(app));
 
                 // The filter tab does nothing while the filter view shows; the community tab shown switches back.
                 Assert.Contains("Common Chest", TapRow(app, "My map"));
                 TapRow(app, "Community");
                 Assert.Contains("Common Chest", TapRow(app, "Community"));
-                Assert.Equal("CommunityData,CustomMapLayers,MapWidgets", Layers(app));
+                Assert.Equal("CommunityData,MapWidgets,CustomMapLayers", Layers(app));
             }
         }
 

@@ -10,22 +10,24 @@ namespace GenshinCompanion.Core.Controls.FastLayer
         public string Name { get; set; }
     }
 
-    /// <summary>Layers stacked over one another in draw order: the first at the bottom, the last on top.</summary>
+    /// <summary>Layers stacked over one another: the first layer is on top, the last at the bottom.</summary>
     public class FastLayerView : Grid
     {
-        /// <summary>The layers in draw order (a copy).</summary>
-        public List<FastLayerChild> ChildrenLayers => Children.OfType<FastLayerChild>().ToList();
+        /// <summary>The layers from the top down (a copy).</summary>
+        public List<FastLayerChild> ChildrenLayers => Children.OfType<FastLayerChild>().Reverse().ToList();
 
         /// <summary>
-        /// Puts the layer at <paramref name="from"/> at position <paramref name="to"/> (-1: the top); the layer
-        /// that was there takes the freed place. The layers are reordered, not taken out of the page.
+        /// Moves the layer at <paramref name="from"/> to position <paramref name="to"/> (-1: the last, the bottom); the
+        /// layers between shift by one. The layers are reordered, not taken out of the page.
         /// </summary>
         public void SetMapLayerPosition(int from, int to)
         {
             var layers = ChildrenLayers;
-            if (to < 0) to = layers.Count - 1;
-            (layers[from], layers[to]) = (layers[to], layers[from]);
-            foreach (var layer in layers) RaiseChild(layer);
+            var layer = layers[from];
+            layers.RemoveAt(from);
+            layers.Insert(to < 0 ? layers.Count : to, layer);
+            // Raised from the bottom up, so the first layer ends on top.
+            for (var i = layers.Count - 1; i >= 0; i--) RaiseChild(layers[i]);
         }
     }
 }
