@@ -9,6 +9,7 @@ using GenshinCompanion.Core.Model.Messages;
 using GenshinCompanion.Core.Model.Settings;
 using GenshinCompanion.Core.Services;
 using GenshinCompanion.Core.ViewModels;
+using DLToolkit.Forms.Controls;
 using MvvmCross;
 using MvvmCross.Forms.Presenters.Attributes;
 using MvvmCross.Forms.Views;
@@ -16,6 +17,9 @@ using MvvmCross.Plugin.Messenger;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using Plugin.InAppBilling;
+using Map = Mapsui.Map;
+using MapControl = Mapsui.UI.Forms.MapControl;
 
 namespace GenshinCompanion.Core.Pages
 {
