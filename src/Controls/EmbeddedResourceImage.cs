@@ -13,8 +13,8 @@ namespace GenshinCompanion.Core.Controls
                 propertyChanged: (bindable, oldValue, newValue) => ((EmbeddedResourceImage)bindable).UpdateSource());
 
         /// <summary>A type of the assembly holding the image; the resources assembly by default.</summary>
-        public static readonly BindableProperty DissolutionLibraryTypeProperty =
-            BindableProperty.Create(nameof(DissolutionLibraryType), typeof(Type), typeof(EmbeddedResourceImage), typeof(ResourceAccess),
+        public static readonly BindableProperty ResourceAssemblyTypeProperty =
+            BindableProperty.Create(nameof(ResourceAssemblyType), typeof(Type), typeof(EmbeddedResourceImage), typeof(ResourceAccess),
                 propertyChanged: (bindable, oldValue, newValue) => ((EmbeddedResourceImage)bindable).UpdateSource());
 
         private bool _resolveImageType;
@@ -26,10 +26,10 @@ namespace GenshinCompanion.Core.Controls
             set => SetValue(EmbeddedResourcePathProperty, value);
         }
 
-        public Type DissolutionLibraryType
+        public Type ResourceAssemblyType
         {
-            get => (Type)GetValue(DissolutionLibraryTypeProperty);
-            set => SetValue(DissolutionLibraryTypeProperty, value);
+            get => (Type)GetValue(ResourceAssemblyTypeProperty);
+            set => SetValue(ResourceAssemblyTypeProperty, value);
         }
 
         /// <summary>The path is a map entry type, whose image is "{type}.png".</summary>
@@ -46,7 +46,7 @@ namespace GenshinCompanion.Core.Controls
         private void UpdateSource()
         {
             var path = EmbeddedResourcePath;
-            var assembly = (DissolutionLibraryType ?? typeof(ResourceAccess)).Assembly;
+            var assembly = (ResourceAssemblyType ?? typeof(ResourceAccess)).Assembly;
             var file = ResolveImageType ? path + ".png" : path;
             var name = string.IsNullOrEmpty(path) ? null : assembly.GetManifestResourceNames().FirstOrDefault(n => n.EndsWith("." + file, StringComparison.OrdinalIgnoreCase));
             Source = name == null ? null : ImageSource.FromStream(() => assembly.GetManifestResourceStream(name));

@@ -145,12 +145,12 @@ namespace GenshinCompanion.Core.Pages
                     break;
 
                 case ReportEventArgs.ReportType.NotPresent:
-                    ViewModel.User.PushDiscord(new MapPin()
+                    ViewModel.User.PushNotPresent(new MapPin()
                     {
                         Location = e.Position,
                         Region = ViewModel.SelectedRegion.NetworkName,
                         TimeSpanReference = true
-                    }); // Update discord cache
+                    }); // Update not-present cache
 
                     eventParams.Add("Type", "NotPresent");
                     break;

@@ -55,7 +55,7 @@ namespace GenshinCompanion.Core.Pages
                 // type.
                 icon.SetBinding( EmbeddedResourceImage.EmbeddedResourcePathProperty, nameof( MapEntry.Type ) );
                 // Names the assembly that holds the embedded icon resources.
-                icon.SetValue( EmbeddedResourceImage.DissolutionLibraryTypeProperty, typeof( ResourceAccess ) );
+                icon.SetValue( EmbeddedResourceImage.ResourceAssemblyTypeProperty, typeof( ResourceAccess ) );
                 grid.Children.Add( icon );
 
                 var textStack = new StackLayout

@@ -31,7 +31,7 @@ namespace GenshinCompanion.Core.Services
 
         public void PushDormant(MapPin pin) => _ = Push(ReportEventArgs.ReportType.DormantLocation, pin);
         public void PushRevival(MapPin pin) => _ = Push(ReportEventArgs.ReportType.UndormantLocation, pin);
-        public void PushDiscord(MapPin pin) => _ = Push(ReportEventArgs.ReportType.NotPresent, pin);
+        public void PushNotPresent(MapPin pin) => _ = Push(ReportEventArgs.ReportType.NotPresent, pin);
 
         private async Task Push(ReportEventArgs.ReportType type, MapPin pin)
         {
