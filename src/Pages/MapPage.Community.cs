@@ -39,7 +39,7 @@ namespace GenshinCompanion.Core.Pages
             CommunityTab.FadeSegment(FadeDuration, 0);
 
             CommunityTab.TextTransform00 = CommunityTab.TextTransform01 = CommunityTab.TextTransform10 = CommunityTab.TextTransform11 =
-                new ValueTuple<double, double, double, double>(0, 0, 0.01f, 0.01f);
+                (0, 0, 0.01f, 0.01f);
 
             FilterTab.AnimateX(FilterTab.TranslationX, 0, FadeDuration);
 
@@ -70,7 +70,7 @@ namespace GenshinCompanion.Core.Pages
             FilterTab.FadeSegment(FadeDuration, 0);
 
             FilterTab.TextTransform00 = FilterTab.TextTransform01 = FilterTab.TextTransform10 = FilterTab.TextTransform11 =
-                new ValueTuple<double, double, double, double>(0, 0, 0.01f, 0.01f);
+                (0, 0, 0.01f, 0.01f);
 
             // Slides the community tab back by the offset width, the reverse of moving the filter
             // tab to 0 when community data is shown.

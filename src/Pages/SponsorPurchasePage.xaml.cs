@@ -51,7 +51,7 @@ namespace GenshinCompanion.Core.Pages
             // Adds the device margins to the fixed 10 px horizontal padding from the XAML, e.g. a
             // left margin of 44 gives 54; top and bottom stay 15.
             var margins = _deviceInfo.GetDeviceMargins();
-            (ContentGrid as View).Margin = new Thickness(10 + margins.Left, 15, 10 + margins.Right, 15);
+            ContentGrid.Margin = new Thickness(10 + margins.Left, 15, 10 + margins.Right, 15);
         }
     }
 }

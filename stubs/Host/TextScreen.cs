@@ -121,7 +121,7 @@ namespace Host
             if (element is VisualElement visual && (!visual.IsVisible || visual.Opacity == 0 || Math.Abs(visual.Scale * visual.ScaleX) < 0.05 || Math.Abs(visual.Scale * visual.ScaleY) < 0.05)) return;
             switch (element)
             {
-                case Page page when page is ContentPage content:
+                case ContentPage content:
                     if (content.Content != null) Walk(content.Content);
                     return;
                 case Label label:

@@ -151,7 +151,6 @@ namespace MvvmCross.Forms.Presenters
                 if (page is TPage match) found = match;
                 page = page is FlyoutPage flyout ? flyout.Detail
                     : page is NavigationPage navigationPage ? navigationPage.CurrentPage
-                    : page is TabbedPage ? null
                     : null;
             }
             return found;
