@@ -39,7 +39,7 @@ namespace Xamarin.Essentials.StandIn
         /// <summary>Runs an action on the host's main thread. Unset: work runs inline.</summary>
         public static Action<Action> MainThreadDispatcher { get; set; }
 
-        /// <summary>Tells whether the caller is on the host's main thread. Unset: every thread counts as main.</summary>
+        /// <summary>Tells whether the caller is on the host's main thread. Unset: no thread counts as main, so work goes to <see cref="MainThreadDispatcher"/>.</summary>
         public static Func<bool> IsMainThread { get; set; }
 
         /// <summary>Raised with (kind, text) for what the app hands the device: "clipboard", "share", "browser", "launcher".</summary>
