@@ -19,6 +19,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Plugin.InAppBilling;
 using Map = Mapsui.Map;
+using static GenshinCompanion.Core.Constants.Animations;
 using MapControl = Mapsui.UI.Forms.MapControl;
 
 namespace GenshinCompanion.Core.Pages
@@ -305,7 +306,7 @@ namespace GenshinCompanion.Core.Pages
                 _cancelHideUserMarkerButton = true;
 
                 // Place Location-Symbol and hide button
-                ShowUserMarkersButton.FadeTo(0, 250)
+                ShowUserMarkersButton.FadeTo(0, FadeDuration)
                     .ContinueWith(t =>
                     {
                         MainThread.BeginInvokeOnMainThread(() => { ShowUserMarkersButton.IsVisible = false; });
@@ -318,11 +319,11 @@ namespace GenshinCompanion.Core.Pages
                 {
                     var localCounter = i;
                     MainThread.BeginInvokeOnMainThread(() => { _userMarkerButtons[localCounter].IsVisible = true; });
-                    _userMarkerButtons[i].FadeTo(1, 250);
+                    _userMarkerButtons[i].FadeTo(1, FadeDuration);
                     _userMarkerButtons[i].TranslateTo(
                         x: buttonWidth * i + (buttonWidth - ShowUserMarkersButton.Width) / 2,
                         y: _userMarkerButtons[i].TranslationY,
-                        length: 250);
+                        length: FadeDuration);
                 }
 
                 _cancelHideUserMarkerButton = false;
@@ -357,13 +358,13 @@ namespace GenshinCompanion.Core.Pages
                 MainThread.BeginInvokeOnMainThread(() => { InfoLabel.IsVisible = true; });
 
                 // The label fades in, stays for 3 s, fades out, and only then is made invisible.
-                InfoLabel.FadeTo(1, 250).ContinueWith(t =>
+                InfoLabel.FadeTo(1, FadeDuration).ContinueWith(t =>
                 {
                     return Task.Delay(TimeSpan.FromSeconds(3)).ContinueWith(task =>
                     {
                         MainThread.BeginInvokeOnMainThread(() =>
                         {
-                            InfoLabel.FadeTo(0, 250)
+                            InfoLabel.FadeTo(0, FadeDuration)
                                 .ContinueWith(x => { MainThread.BeginInvokeOnMainThread(() => { InfoLabel.IsVisible = false; }); });
                         });
                     });
@@ -377,7 +378,7 @@ namespace GenshinCompanion.Core.Pages
 
             // Show Location-Symbol
             MainThread.BeginInvokeOnMainThread(() => { ShowUserMarkersButton.IsVisible = ViewModel.ShowAddUserMarker; });
-            ShowUserMarkersButton.FadeTo(1, 250);
+            ShowUserMarkersButton.FadeTo(1, FadeDuration);
 
             // Hide other buttons
             var buttonWidth = ControlGrid.Width / _userMarkerButtons.Length;
@@ -386,8 +387,8 @@ namespace GenshinCompanion.Core.Pages
             var endPosition = buttonWidth * (_userMarkerButtons.Length - 1) + (buttonWidth - ShowUserMarkersButton.Width) / 2;
             foreach (var button in _userMarkerButtons)
             {
-                button.TranslateTo(endPosition, button.TranslationY, 250);
-                button.FadeTo(0, 250).ContinueWith(t =>
+                button.TranslateTo(endPosition, button.TranslationY, FadeDuration);
+                button.FadeTo(0, FadeDuration).ContinueWith(t =>
                 {
                     MainThread.BeginInvokeOnMainThread(() => { button.IsVisible = false; });
                 });
