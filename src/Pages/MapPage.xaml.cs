@@ -19,8 +19,8 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Plugin.InAppBilling;
 using Map = Mapsui.Map;
-using static GenshinCompanion.Core.Constants.Animations;
 using MapControl = Mapsui.UI.Forms.MapControl;
+using static GenshinCompanion.Core.Constants.Animations;
 
 namespace GenshinCompanion.Core.Pages
 {
